@@ -1,0 +1,584 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using Microsoft.Exchange.WebServices.Data;
+using System.ComponentModel;
+using System.Security.Cryptography;
+using System.Text;
+using Aspose.Email.Storage.Pst;
+using System.Resources;
+using System.Linq;
+using System.Xml.Linq;
+using Microsoft.Exchange.WebServices.Autodiscover;
+
+namespace AlviVik
+{
+    public partial class Form1 : Form
+    {
+        /// <summary>
+        /// Opens the export options dialog. When it closes without being cancelled, the save runs
+        /// on a new BackgroundWorker, with an AlertForm showing progress and offering Cancel.
+        /// </summary>
+        private void toolStripExport_Click(System.Object sender, System.EventArgs e)
+        {
+            if (this.treeView1.Nodes.Count == 0)
+            {
+                return;
+            }
+            // The abort flag is cleared before every new run, so a cancel from an earlier run does
+            // not stop this one.
+            abortProcess = false;
+
+            ExportOption frm = new ExportOption();
+            frm.StartPosition = FormStartPosition.CenterParent;
+            DestinationStoreName =Path.GetFileNameWithoutExtension(OSTFilePath);
+            frm.pd = this.pd;
+            // The work is started from FormClosed rather than after ShowDialog. Setting frm to
+            // null afterwards keeps the handler from using the dialog once it is gone.
+            frm.FormClosed += delegate
+            {
+                if (frm != null && frm.CancelProcess == false)
+                {
+                    try
+                    {
+                        export_mode = frm.export_mode;
+                        destinationPath = frm.destinationPath;
+                        bwsaving = new BackgroundWorker();
+                        bwsaving.WorkerReportsProgress = true;
+                        bwsaving.WorkerSupportsCancellation = true;
+                        bwsaving.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bwsaving_RunWorkerCompleted);
+                        bwsaving.ProgressChanged += new ProgressChangedEventHandler(bwscanning_ProgressChanged);
+                        bwsaving.DoWork += new DoWorkEventHandler(bw_DoWorkOSTANDPSTSaveMailbox);
+                        if (bwsaving.IsBusy != true)
+                        {
+                            alert = new AlertForm();
+                            alert.StartPosition = FormStartPosition.CenterScreen;
+                            alert.Canceled += new EventHandler<EventArgs>(buttonCancel_Click);
+                            alert.Show();
+                            bwsaving.RunWorkerAsync();
+                        }
+                    }
+                    catch { }
+                    frm = null;
+                }
+            };
+            frm.ShowDialog();
+        }
+
+        private void aboutToolStripMenuItem_Click(System.Object sender, System.EventArgs e)
+        {
+            AboutBox1 i = new AboutBox1();
+            i.StartPosition = FormStartPosition.CenterParent;
+            i.pd = this.pd;
+            i.lc = this.lc;
+            i.SoftwareAs = this.SoftwareAs;
+            i.FormClosed += delegate
+            {
+
+            };
+            i.ShowDialog();
+        }
+
+        private void toolStripHelp_Click(object sender, EventArgs e)
+        {
+            AboutBox1 i = new AboutBox1();
+            i.StartPosition = FormStartPosition.CenterParent;
+            i.pd = this.pd;
+            i.lc = this.lc;
+            i.SoftwareAs = this.SoftwareAs;
+            i.FormClosed += delegate
+            {
+
+            };
+            i.ShowDialog();
+        }
+
+        /// <summary>
+        /// Opens the cloud export dialog. "365" picks the cloud target, and the service it returns
+        /// drives ImportIntoOffice365orLiveExchangeServerLoadData.
+        /// </summary>
+        void toolStripButton2_Click(object sender, EventArgs e)
+        {
+
+            if (this.treeView1.Nodes.Count == 0)
+            {
+                return;
+            }
+            abortProcess = false;
+            var frm = new ExportToOffice365();
+            frm.StartPosition = FormStartPosition.CenterParent;
+            DestinationStoreName = Path.GetFileNameWithoutExtension(OSTFilePath);
+            frm.OFFICE365_LIVEEXCHANGE = "365";
+            frm.pd = this.pd;
+            frm.FormClosed += delegate
+            {
+                if (frm != null && frm.CancelProcess == false)
+                {
+                    try
+                    {
+                        OFFICE365_SERVICE = frm.Return_OFFICE365_SERVICE;
+                        bwsaving = new BackgroundWorker();
+                        bwsaving.WorkerReportsProgress = true;
+                        bwsaving.WorkerSupportsCancellation = true;
+                        bwsaving.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bwsaving_RunWorkerCompleted);
+                        bwsaving.ProgressChanged += new ProgressChangedEventHandler(bwscanning_ProgressChanged);
+                        bwsaving.DoWork += new DoWorkEventHandler(this.ImportIntoOffice365orLiveExchangeServerLoadData);
+                        if (bwsaving.IsBusy != true)
+                        {
+                            alert = new AlertForm();
+                            alert.StartPosition = FormStartPosition.CenterScreen;
+                            alert.Canceled += new EventHandler<EventArgs>(buttonCancel_Click);
+                            alert.Show();
+                            bwsaving.RunWorkerAsync();
+                        }
+                    }
+                    catch { }
+                    frm = null;
+                }
+            };
+            frm.ShowDialog();
+        }
+
+
+        /// <summary>
+        /// Runs on the background worker. For every checked tree node, it copies the folder's
+        /// messages into the same folder path on the cloud mailbox. Any failure is swallowed,
+        /// either per message, per folder, or for the whole run.
+        /// </summary>
+        private void ImportIntoOffice365orLiveExchangeServerLoadData(object sender, DoWorkEventArgs doWorkEventArgs)
+        {
+
+            if (OFFICE365_SERVICE == null)
+            {
+                return;
+            }
+
+            if (File.Exists(OSTFilePath))
+            {
+                try
+                {
+
+                    // This code runs on the worker thread, so every change to the alert and the
+                    // tree is marshalled to the UI thread with Invoke.
+                    if (treeView1.InvokeRequired)
+                    {
+                        treeView1.Invoke((MethodInvoker)delegate()
+                        {
+                            alert.ProgressStyle = ProgressBarStyle.Marquee;
+                        });
+                    }
+                    else
+                    {
+                        alert.ProgressStyle = ProgressBarStyle.Marquee;
+                    }
+                    using (personalStorage = PersonalStorage.FromFile(OSTFilePath))
+                    {
+
+                        foreach (clsFolderList ClsFolder in FolderList)
+                        {
+                           
+                            if (treeView1.InvokeRequired)
+                            {
+                                treeView1.Invoke((MethodInvoker)delegate()
+                                {
+                                    alert.ProgressStyle = ProgressBarStyle.Marquee;
+                                });
+                            }
+                            else
+                            {
+                                alert.ProgressStyle = ProgressBarStyle.Marquee;
+                            }
+                            if (ClsFolder.TreeNode.Checked)
+                            {
+                                FolderInfo folderInfo = personalStorage.GetFolderById(ClsFolder.folderInfo.EntryId);
+                                string FolderNAME = folderInfo.RetrieveFullPath().ToString();
+                                // The store root name is stripped so that paths begin at the real
+                                // top-level folders. The second Replace handles the case where the
+                                // prefix appears twice.
+                                FolderNAME = FolderNAME.Replace("Top of Personal Folders\\", "");
+                                FolderNAME = FolderNAME.Replace("Top of Personal Folders\\", "");
+                                try
+                                {
+                                    var messageInfoCollection = folderInfo.GetContents();
+                                    if (label6.InvokeRequired)
+                                    {
+                                        this.label6.Invoke((MethodInvoker)delegate()
+                                        {
+                                            alert.ProgressStyle = ProgressBarStyle.Blocks;
+                                            // The maximum is set one above the message count, so
+                                            // the bar never fills completely while messages are
+                                            // still being sent.
+                                            alert.ProgressMaximumValue = messageInfoCollection.Count + 1;
+                                            alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                        });
+
+
+                                    }
+                                    else
+                                    {
+                                        alert.ProgressStyle = ProgressBarStyle.Blocks;
+                                        alert.ProgressMaximumValue = messageInfoCollection.Count + 1;
+                                        alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                    }
+
+                                    if (messageInfoCollection.Count > 0)
+                                    {
+                                        int i = 0; int counter = messageInfoCollection.Count;
+                                        foreach (Aspose.Email.Storage.Pst.MessageInfo msgInfo in messageInfoCollection)
+                                        {
+                                            // A demo copy stops once i exceeds 30. Since i only
+                                            // counts messages that went through without error, up
+                                            // to 31 per folder are handled.
+                                            if (SoftwareAs == "Demo" && i > 30)
+                                            {
+                                                break;
+                                            }
+                                            try
+                                            {
+                                                var message = personalStorage.ExtractMessage(msgInfo);
+                                                // Items whose message class contains "activity" are
+                                                // skipped. They are still counted for progress,
+                                                // because i is increased after this check.
+                                                if (message.MessageClass.ToLower().Contains("activity") == false)
+                                                    ImportOffice365Server(OFFICE365_SERVICE, FolderNAME, folderInfo.ContainerClass, message.MessageClass, message);
+
+
+
+                                                i++;
+                                                if (label6.InvokeRequired)
+                                                {
+                                                    this.label6.Invoke((MethodInvoker)delegate()
+                                                    {
+                                                        alert.ProgressValue = i;
+                                                        if (message.Subject != null)
+                                                            alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject.ToString() + " )";
+                                                    });
+
+
+                                                }
+                                                else
+                                                {
+                                                    alert.ProgressValue = i;
+                                                    if (message.Subject != null)
+                                                        alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject.ToString() + " )";
+                                                }
+
+                                            }
+                                            catch { }
+                                        }
+                                    }
+                                }
+                                catch { }
+                            }
+
+                            
+                        }
+                    }
+
+                    // When the run finishes, a small completion page is written to the temp folder
+                    // and shown in the browser pane, and the tree is enabled again.
+                    string tempbodysavepath = tempPath + "body.html";
+                    if (File.Exists(tempbodysavepath))
+                    {
+                        File.Delete(tempbodysavepath);
+                    }
+                    using (StreamWriter sw = new StreamWriter(tempbodysavepath, false, Encoding.UTF8))
+                    {
+                        sw.Write("<h1><center>Saving Process has been completed</center></h1>");
+                        sw.Close();
+                    }
+
+                    if (treeView1.InvokeRequired)
+                    {
+                        treeView1.Invoke((MethodInvoker)delegate()
+                        {
+
+                            if (tempbodysavepath != "" && File.Exists(tempbodysavepath))
+                            {
+                                webBrowser1.Url = new Uri(tempbodysavepath);
+                            }
+                            treeView1.Enabled = true;
+                        });
+                    }
+                    else
+                    {
+                        if (tempbodysavepath != "" && File.Exists(tempbodysavepath))
+                        {
+                            webBrowser1.Url = new Uri(tempbodysavepath);
+                        }
+                        treeView1.Enabled = true;
+                    }
+
+                }
+                catch { }
+            }
+        }
+
+
+
+        /// <summary>
+        /// Finds a folder directly under MsgFolderRoot by display name, ignoring case, or creates
+        /// it there. Returns null when the service is null or the save fails. Any error text is
+        /// written to bErrorDesc.
+        /// </summary>
+        private static Folder GetTopLevelFolder(string folderName, string folderType, ref ExchangeService m_exchangeService, ref string bErrorDesc)
+        {
+            bErrorDesc = "";
+            try
+            {
+                if (m_exchangeService == null)
+                {
+                    return null;
+                }
+                // A FolderView of Int32.MaxValue asks for all child folders in one call. The match
+                // is made on display name only, so folder class plays no part in the lookup.
+                FindFoldersResults folders = m_exchangeService.FindFolders(WellKnownFolderName.MsgFolderRoot, new FolderView(Int32.MaxValue));
+                var folderFound = folders.Where(folder => folderName.Equals(folder.DisplayName, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
+                if (folderFound != null)
+                {
+                    var folder = folderFound as Folder;
+                    return folder;
+                }
+                else
+                {
+                    Folder folder = new Folder(m_exchangeService);
+                    folder.DisplayName = folderName;
+                    folder.FolderClass = folderType;
+                    try
+                    {
+                        folder.Save(WellKnownFolderName.MsgFolderRoot);
+                        var folderid = folder.Id;
+                        return folder;
+                    }
+                    catch (Exception ex)
+                    {
+                        bErrorDesc = ex.ToString();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                bErrorDesc = ex.ToString();
+            }
+            return null;
+        }
+
+
+        /// <summary>
+        /// Works like GetTopLevelFolder, but under any given parent. Errors are swallowed and null
+        /// is returned.
+        /// </summary>
+        private static Folder GetOffice365Folder(FolderId parentFolderId, string folderName, string folderType, ref ExchangeService m_exchangeService)
+        {
+            try
+            {
+                FindFoldersResults folders = m_exchangeService.FindFolders(parentFolderId, new FolderView(Int32.MaxValue));
+                var folderFound = folders.Where(folder => folderName.Equals(folder.DisplayName, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
+                if (folderFound != null)
+                {
+                    var folder = folderFound as Folder;
+                    return folder;
+                }
+                else
+                {
+                    Folder folder = new Folder(m_exchangeService);
+                    folder.DisplayName = folderName;
+                    folder.FolderClass = folderType;
+                    try
+                    {
+                        folder.Save(parentFolderId);
+                        var folderid = folder.Id;
+                        return folder;
+                    }
+                    catch (Exception ex)
+                    {
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+            return null;
+        }
+
+
+
+        /// <summary>
+        /// Walks the path one level at a time. The first segment is found or created under the
+        /// mailbox root, and each later segment under the folder before it. Example: "Inbox\\Work"
+        /// finds or creates "Inbox", then "Work" inside it. Every level gets the same folderType.
+        /// </summary>
+        Folder CreateOffice365Folder(string ewsFolderPath, string folderType, ref ExchangeService m_service)
+        {
+            // Substring(0, 1) throws on an empty path, so the caller must always pass at least one
+            // character.
+            if (ewsFolderPath.Substring(0, 1) == "\\")
+            {
+                ewsFolderPath = ewsFolderPath.Substring(1);
+            }
+
+            string[] folders = ewsFolderPath.Split(new char[] { '\\' });
+
+            Folder curFolder = null;
+            Folder ret = null;
+            for (int i = 0; i < folders.Length; i++)
+            {
+                if (i == 0)
+                {
+                    string bErrorDesc = "";
+                    var folderLevel = folders[i];
+                    curFolder = Form1.GetTopLevelFolder(folders[i], folderType, ref m_service, ref bErrorDesc);
+                    ret = curFolder;
+                }
+                else
+                {
+                    // If an earlier level could not be resolved, curFolder is null and
+                    // curFolder.Id throws here.
+                    ret = Form1.GetOffice365Folder(curFolder.Id, folders[i], folderType, ref m_service);
+                    curFolder = ret;
+                }
+            }
+            return ret;
+        }
+        /// <summary>
+        /// Resolves a slash-separated folder path to a server folder, with FolderHash as a cache.
+        /// Each path is created or looked up only once per run. A null result is cached as well; a
+        /// later call then fails to Add that path again and ends in the MessageBox.
+        /// </summary>
+        void CheckAndGetFolderID(string folderpath, string folderType, ExchangeService service_local, ref Folder folder)
+        {
+            try
+            {
+                Folder FOLD = null;
+                try
+                {
+                    // An indexer lookup on a missing key may throw, depending on the type of
+                    // FolderHash, so any exception counts as "not cached".
+                    FOLD = (Folder)FolderHash[folderpath];
+                }
+                catch (Exception ex) { }
+
+                if (FOLD == null)
+                {
+                    folder = CreateOffice365Folder(folderpath, folderType, ref service_local);
+                    FolderHash.Add(folderpath, folder);
+                }
+                else
+                {
+                    folder = FOLD;
+                }
+            }
+            catch (Exception expn)
+            {
+                MessageBox.Show(expn.Message);
+            }
+        }
+
+        /// <summary>
+        /// Finds or creates the target folder, then hands the message to ImportOSTItems. Messages
+        /// whose folder cannot be resolved are dropped silently.
+        /// </summary>
+        private void ImportOffice365Server(ExchangeService service_365, string folderpath, string folderType, string itemType, Aspose.Email.Mapi.MapiMessage message)
+        {
+            try
+            {
+                Folder folder = null;
+                CheckAndGetFolderID(folderpath, folderType, service_365, ref folder);
+                if (folder != null)
+                {
+                    FolderId targetFolderId = folder.Id;
+
+                    ImportOSTItems(service_365, itemType, targetFolderId, message);
+
+                }
+            }
+            catch { }
+        }
+
+
+
+
+        /// <summary>
+        /// Uploads one MAPI message by saving it as EML and handing the raw MIME to EWS. Any
+        /// exception is swallowed, so the caller cannot tell whether the upload happened.
+        /// </summary>
+        private void ImportMailItems(ExchangeService service, FolderId folder, Aspose.Email.Mapi.MapiMessage message)
+        {
+            try
+            {
+                // Every message goes through the same temp.eml path, which is overwritten each
+                // time. Two imports running at once would clash over this file.
+                string eml = tempPath + "\\temp.eml";
+                message.Save(eml, Aspose.Email.SaveOptions.DefaultEml);
+
+                EmailMessage em = new EmailMessage(service);
+                using (FileStream fs = new FileStream(eml, FileMode.Open, FileAccess.Read))
+                {
+
+                    // The whole temporary .eml is read into one buffer, because MimeContent takes
+                    // a byte array rather than a stream.
+                    Byte[] byteData = new Byte[fs.Length];
+                    // Reads the data 
+                    int remainlength = (int)fs.Length;
+                    int processedLength = 0;
+                    // Read may return fewer bytes than asked, so it loops until the buffer is
+                    // full; a zero return ends the loop early, and the bytes after that point stay
+                    // zero.
+                    while (remainlength > 0)
+                    {
+                        int b = fs.Read(byteData, processedLength, remainlength);
+                        if (b == 0)
+                        {
+                            break;
+                        }
+
+                        processedLength += b;
+                        remainlength -= b;
+
+                    }
+
+                    em.MimeContent = new MimeContent("UTF-8", byteData);
+                }
+
+                {
+                    // PidTagMessageFlags is stuck to 8 because of MimeContent
+                    ExtendedPropertyDefinition PidTagMessageFlags = new ExtendedPropertyDefinition(0x0E07,
+                    MapiPropertyType.Integer);
+                    // PidTagMessageFlags (0x0E07) is set to 1 so the item does not come out as an
+                    // unsent draft after the MIME upload.
+                    em.SetExtendedProperty(PidTagMessageFlags, 1);
+                    try
+                    {
+                        // Save creates the item in the target folder. If it throws, Update is
+                        // tried, and then tried once more. All failures are swallowed, so a
+                        // message that cannot be stored is skipped silently.
+                        em.Save(folder);
+                    }
+                    catch (Exception E888)
+                    {
+                        try
+                        {
+                            try
+                            {
+                                em.Update(ConflictResolutionMode.AutoResolve);
+                            }
+                            catch
+                            {
+                                em.Update(ConflictResolutionMode.AutoResolve);
+                            }
+                        }
+                        catch { }
+
+                    }
+                    em = null;
+                }
+
+            }
+            catch (Exception e222)
+            {
+
+            }
+        }
+    }
+
+}
