@@ -16,6 +16,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Aspose.Email;
 using Aspose.Email.Storage.Pst;
+using Welbelix;
 
 namespace AlviVik
 {

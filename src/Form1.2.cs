@@ -556,7 +556,7 @@ namespace AlviVik
         }
         private String AddFolderOSTPST(string folderPath, string FolderType)
         {
-            string[] FolderArray = folderPath.Split(Path.DirectorySeparatorChar);
+            string[] FolderArray = folderPath.Split('\\');
             if (FolderType == "Appointment" || FolderType.ToLower().Contains("calendar") || FolderType.ToLower().Contains("appointment"))
             {
                 FolderType = "IPF.Appointment";
@@ -646,7 +646,7 @@ namespace AlviVik
         {
             try
             {
-                string[] FolderArray = FolderPath.Split(Path.DirectorySeparatorChar);
+                string[] FolderArray = FolderPath.Split('\\');
                 FolderInfo folderInfo = pst.RootFolder;
                 foreach (string name in FolderArray)
                 {

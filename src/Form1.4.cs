@@ -226,10 +226,10 @@ namespace AlviVik
                                         int i = 0; int counter = messageInfoCollection.Count;
                                         foreach (Aspose.Email.Storage.Pst.MessageInfo msgInfo in messageInfoCollection)
                                         {
-                                            // A demo copy stops once i exceeds 30. Since i only
-                                            // counts messages that went through without error, up
-                                            // to 31 per folder are handled.
-                                            if (SoftwareAs == "Demo" && i > 30)
+                                            // A demo copy stops once 30 messages have been
+                                            // handled; i only counts messages that went through
+                                            // without error.
+                                            if (SoftwareAs == "Demo" && i >= 30)
                                             {
                                                 break;
                                             }

@@ -870,5 +870,39 @@ namespace AlviVik
             // Runs the registration check on demand from the toolbar.
             CheckRegistration();
         }
+
+        /// <summary>
+        /// Reads the registration key stored under pd.RegLocation and asks the licence library
+        /// about it. Only a key it accepts makes the copy Full; anything else leaves it Demo.
+        /// </summary>
+        private void CheckRegistration()
+        {
+            try
+            {
+                OffLineKey = "";
+                using (RegistryKey key = Registry.CurrentUser.OpenSubKey(pd.RegLocation))
+                {
+                    if (key != null)
+                    {
+                        OffLineKey = Convert.ToString(key.GetValue("RegKey"));
+                    }
+                }
+
+                if (Registration.IsRegistered(OffLineKey, pd.productCode))
+                {
+                    SoftwareAs = "Full";
+                    MessageBox.Show("This copy is registered.", pd.pd_title);
+                }
+                else
+                {
+                    SoftwareAs = "Demo";
+                    MessageBox.Show("This copy is not registered. The Demo exports 30 items from each folder.", pd.pd_title);
+                }
+            }
+            catch (Exception ee)
+            {
+                MessageBox.Show(ee.Message);
+            }
+        }
     }
 }

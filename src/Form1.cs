@@ -21,6 +21,7 @@ using System.Security.Cryptography;
 using System.IO.Compression;
 using System.Management.Automation;
 using System.Management.Automation.Runspaces;
+using BrightIdeasSoftware;
 
 namespace AlviVik
 {
@@ -688,6 +689,7 @@ namespace AlviVik
     {
         public Aspose.Email.Storage.Pst.FolderInfo folderInfo { get; set; }    
         public System.Windows.Forms.TreeNode TreeNode { get; set; }
+        public List<Aspose.Email.Mapi.MapiMessage> MessageList { get; set; }
 
     }
 }

@@ -1,0 +1,198 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace AlviVik
+{
+    public class AlertForm : Form
+    {
+        private IContainer components;
+        private Label labelMessage;
+        private Label labelPercent;
+        private Label labelStatus;
+        private Label labelTrail;
+        private ProgressBar progressBar1;
+        private Button buttonCancel;
+
+        #region Class Variable
+
+        public event EventHandler<EventArgs> Canceled;
+
+        public string Message
+        {
+            get { return labelMessage.Text; }
+            set { labelMessage.Text = value; }
+        }
+
+        public string ProgressPercent
+        {
+            get { return labelPercent.Text; }
+            set { labelPercent.Text = value; }
+        }
+
+        public ProgressBarStyle ProgressStyle
+        {
+            get { return progressBar1.Style; }
+            set { progressBar1.Style = value; }
+        }
+
+        public string prStatus
+        {
+            get { return labelStatus.Text; }
+            set { labelStatus.Text = value; }
+        }
+
+        public int ProgressMaximumValue
+        {
+            get { return progressBar1.Maximum; }
+            set { progressBar1.Maximum = Math.Max(progressBar1.Minimum, value); }
+        }
+
+        public int ProgressValue
+        {
+            get { return progressValue; }
+            set
+            {
+                // The callers count past the maximum on a folder's last message; the bar clamps.
+                progressValue = value;
+                progressBar1.Value = Math.Min(progressBar1.Maximum, Math.Max(progressBar1.Minimum, value));
+            }
+        }
+
+        public string trailMessage1
+        {
+            get { return labelTrail.Text; }
+            set { labelTrail.Text = value; }
+        }
+
+        #endregion
+
+        #region Private Variable
+
+        int progressValue;
+
+        #endregion
+
+        #region Constructor
+
+        public AlertForm()
+        {
+            InitializeComponent();
+        }
+
+        #endregion
+
+        #region Designer
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && components != null)
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.labelMessage = new System.Windows.Forms.Label();
+            this.labelPercent = new System.Windows.Forms.Label();
+            this.labelStatus = new System.Windows.Forms.Label();
+            this.labelTrail = new System.Windows.Forms.Label();
+            this.progressBar1 = new System.Windows.Forms.ProgressBar();
+            this.buttonCancel = new System.Windows.Forms.Button();
+            this.SuspendLayout();
+            // 
+            // labelMessage
+            // 
+            this.labelMessage.AutoSize = true;
+            this.labelMessage.Location = new System.Drawing.Point(12, 9);
+            this.labelMessage.Name = "labelMessage";
+            this.labelMessage.Size = new System.Drawing.Size(0, 13);
+            this.labelMessage.TabIndex = 0;
+            this.labelMessage.Text = "";
+            // 
+            // labelPercent
+            // 
+            this.labelPercent.Location = new System.Drawing.Point(372, 9);
+            this.labelPercent.Name = "labelPercent";
+            this.labelPercent.Size = new System.Drawing.Size(60, 13);
+            this.labelPercent.TabIndex = 1;
+            this.labelPercent.Text = "";
+            this.labelPercent.TextAlign = System.Drawing.ContentAlignment.TopRight;
+            // 
+            // progressBar1
+            // 
+            this.progressBar1.Location = new System.Drawing.Point(12, 30);
+            this.progressBar1.MarqueeAnimationSpeed = 30;
+            this.progressBar1.Name = "progressBar1";
+            this.progressBar1.Size = new System.Drawing.Size(420, 23);
+            this.progressBar1.TabIndex = 2;
+            // 
+            // labelStatus
+            // 
+            this.labelStatus.AutoEllipsis = true;
+            this.labelStatus.Location = new System.Drawing.Point(12, 60);
+            this.labelStatus.Name = "labelStatus";
+            this.labelStatus.Size = new System.Drawing.Size(420, 30);
+            this.labelStatus.TabIndex = 3;
+            this.labelStatus.Text = "";
+            // 
+            // labelTrail
+            // 
+            this.labelTrail.ForeColor = System.Drawing.Color.DarkRed;
+            this.labelTrail.Location = new System.Drawing.Point(12, 94);
+            this.labelTrail.Name = "labelTrail";
+            this.labelTrail.Size = new System.Drawing.Size(320, 30);
+            this.labelTrail.TabIndex = 4;
+            this.labelTrail.Text = "";
+            // 
+            // buttonCancel
+            // 
+            this.buttonCancel.Location = new System.Drawing.Point(347, 96);
+            this.buttonCancel.Name = "buttonCancel";
+            this.buttonCancel.Size = new System.Drawing.Size(85, 28);
+            this.buttonCancel.TabIndex = 5;
+            this.buttonCancel.Text = "Cancel";
+            this.buttonCancel.UseVisualStyleBackColor = true;
+            this.buttonCancel.Click += new System.EventHandler(this.buttonCancel_Click);
+            // 
+            // AlertForm
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.BackColor = System.Drawing.Color.Gainsboro;
+            this.ClientSize = new System.Drawing.Size(444, 134);
+            this.ControlBox = false;
+            this.Controls.Add(this.labelMessage);
+            this.Controls.Add(this.labelPercent);
+            this.Controls.Add(this.progressBar1);
+            this.Controls.Add(this.labelStatus);
+            this.Controls.Add(this.labelTrail);
+            this.Controls.Add(this.buttonCancel);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+            this.Name = "AlertForm";
+            this.ShowInTaskbar = false;
+            this.Text = "Please wait...";
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+
+        #endregion
+
+        #region Buttons
+
+        private void buttonCancel_Click(object sender, EventArgs e)
+        {
+            // The owner stops its worker and closes this window.
+            EventHandler<EventArgs> handler = Canceled;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        #endregion
+    }
+}

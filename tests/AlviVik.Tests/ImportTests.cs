@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace AlviVik.Tests
+{
+    public class ImportTests
+    {
+        static string Import(string tool, Action<ExportToOffice365> fill)
+        {
+            string root = Ui.NewFolder();
+            Environment.SetEnvironmentVariable("EWS_MAILBOX_ROOT", root);
+            using (Form1 form = Ui.Start())
+            {
+                Ui.Open(form, Ui.Mixed());
+                Ui.Answer<ExportToOffice365>(dialog =>
+                {
+                    fill(dialog);
+                    Ui.Find<Button>(dialog, "button1").PerformClick();
+                });
+                Ui.Tool(form, tool).PerformClick();
+                Ui.WaitForWorker();
+            }
+            return root;
+        }
+
+        static string Items(string folder)
+        {
+            return string.Concat(Directory.GetFiles(folder).Where(f => !Path.GetFileName(f).StartsWith(".")).Select(File.ReadAllText));
+        }
+
+        [Fact]
+        public void Office365_ImportsEachKindIntoTheSameFolderPaths()
+        {
+            string mailbox = Path.Combine(Import("toolStripButton2", dialog =>
+            {
+                Ui.Find<TextBox>(dialog, "office365username").Text = "ann@contoso.com";
+                Ui.Find<TextBox>(dialog, "txtoffice365password").Text = "secret";
+            }), "outlook.office365.com", "ann@contoso.com");
+
+            string[] mails = Directory.GetFiles(Path.Combine(mailbox, "Inbox"), "*.eml");
+            Assert.Equal(2, mails.Length);
+            Assert.Contains(mails, mail => File.ReadAllText(mail).Contains("Subject: Budget"));
+            string contacts = Items(Path.Combine(mailbox, "Contacts"));
+            Assert.Contains("Moss Ltd", contacts);
+            Assert.Contains("+1 555 0100", contacts);
+            Assert.Contains("dee@example.com", contacts);
+            Assert.Contains("Springfield", contacts);
+            Assert.Contains("Room 4", Items(Path.Combine(mailbox, "Calendar")));
+            Assert.Contains("File report", Items(Path.Combine(mailbox, "Tasks")));
+            Assert.Contains("IPM.StickyNote", Items(Path.Combine(mailbox, "Notes")));
+            Assert.Equal("", Items(Path.Combine(mailbox, "Journal")));
+        }
+
+        [Fact]
+        public void LiveExchange_ImportsIntoTheUsersMailboxOnTheDomain()
+        {
+            string mailbox = Path.Combine(Import("toolStripButton1", dialog =>
+            {
+                Ui.Find<TextBox>(dialog, "txtDomainName").Text = "localhost";
+                Ui.Find<ComboBox>(dialog, "cmbExchangeVersion").SelectedItem = "Exchange2013";
+                Ui.Find<TextBox>(dialog, "office365username").Text = "administrator";
+                Ui.Find<TextBox>(dialog, "txtoffice365password").Text = "secret";
+            }), "localhost", "administrator");
+
+            Assert.Equal(2, Directory.GetFiles(Path.Combine(mailbox, "Inbox"), "*.eml").Length);
+            Assert.Contains("Moss Ltd", Items(Path.Combine(mailbox, "Contacts")));
+        }
+
+        [Fact]
+        public void Office365_RefusesAnEmptyUserAndAnAddressWithoutAt()
+        {
+            string root = Ui.NewFolder();
+            Environment.SetEnvironmentVariable("EWS_MAILBOX_ROOT", root);
+            using (Form1 form = Ui.Start())
+            {
+                Ui.Open(form, Ui.Mixed());
+                List<string> said = new List<string>();
+                bool stayedOpen = false;
+                Ui.Answer<ExportToOffice365>(dialog =>
+                {
+                    Ui.Find<TextBox>(dialog, "txtoffice365password").Text = "secret";
+                    Ui.AnswerMessage(said);
+                    Ui.Find<Button>(dialog, "button1").PerformClick();
+                    Ui.Find<TextBox>(dialog, "office365username").Text = "ann.contoso.com";
+                    Ui.AnswerMessage(said);
+                    Ui.Find<Button>(dialog, "button1").PerformClick();
+                    stayedOpen = dialog.Visible;
+                    Ui.Find<Button>(dialog, "button2").PerformClick();
+                });
+                Ui.Tool(form, "toolStripButton2").PerformClick();
+
+                Assert.True(stayedOpen);
+                Assert.Equal(new[] { "TorviNia Exchange OST Recovery Software|Enter Office 365 Email-address", "TorviNia Exchange OST Recovery Software|Enter a valid Office 365 Email-address." }, said);
+                Assert.Empty(Directory.GetFileSystemEntries(root));
+            }
+        }
+    }
+}
