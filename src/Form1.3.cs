@@ -484,10 +484,9 @@ namespace AlviVik {
                                 try
                                 {
                                     FolderInfo folderInfo = this.personalStorage1.GetFolderById(folder4.folderInfo.EntryId);
-                                    string path2 = destinationPath + @"\" + this.GetValidFileName(folderInfo.RetrieveFullPath().ToString());
-                                    // Forward slashes are turned into spaces in addition to what
-                                    // GetValidFileName does.
-                                    path2 = path2.Replace("/", " ");
+                                    // Forward slashes in the folder path are turned into spaces in
+                                    // addition to what GetValidFileName does.
+                                    string path2 = destinationPath + @"\" + this.GetValidFileName(folderInfo.RetrieveFullPath().ToString()).Replace("/", " ");
                                     // The directory is created even for contact, task, note,
                                     // calendar and journal folders, so those folders leave an
                                     // empty directory in mbox mode.

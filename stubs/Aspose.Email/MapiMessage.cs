@@ -385,7 +385,16 @@ namespace Aspose.Email.Mapi
             html.Append("</table>\n<hr>\n");
             if (BodyType == BodyContentType.TextHtml)
             {
-                html.Append(BodyHtml);
+                // Only what is inside the mail's own <body>, so the page keeps one html and body.
+                string body = BodyHtml;
+                int open = body.IndexOf("<body", StringComparison.OrdinalIgnoreCase);
+                int close = body.LastIndexOf("</body>", StringComparison.OrdinalIgnoreCase);
+                if (open >= 0 && close > open)
+                {
+                    int start = body.IndexOf('>', open) + 1;
+                    body = body.Substring(start, Math.Max(0, close - start));
+                }
+                html.Append(body);
             }
             else
             {

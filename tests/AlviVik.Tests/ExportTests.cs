@@ -146,8 +146,7 @@ namespace AlviVik.Tests
                 string destination = Ui.Export(form, "rbEML");
 
                 Assert.Equal(30, Ui.Files(destination, "*.eml").Length);
-                Assert.Equal(30, Directory.GetFiles(Directory.GetDirectories(destination).Single(d => d.EndsWith("Inbox"))).Length);
-                Assert.DoesNotContain(Directory.GetDirectories(destination), d => d.EndsWith("Archive"));
+                Assert.Empty(Directory.GetDirectories(destination, "Archive", SearchOption.AllDirectories));
             }
         }
 

@@ -9,13 +9,13 @@ namespace AlviVik.Tests
 {
     public class ImportTests
     {
-        static string Import(string tool, Action<ExportToOffice365> fill)
+        static string Import(string tool, string mailbox, Action<ExportToOffice365> fill)
         {
             string root = Ui.NewFolder();
             Environment.SetEnvironmentVariable("EWS_MAILBOX_ROOT", root);
             using (Form1 form = Ui.Start())
             {
-                Ui.Open(form, Ui.Mixed());
+                Ui.Open(form, mailbox);
                 Ui.Answer<ExportToOffice365>(dialog =>
                 {
                     fill(dialog);
@@ -32,14 +32,19 @@ namespace AlviVik.Tests
             return string.Concat(Directory.GetFiles(folder).Where(f => !Path.GetFileName(f).StartsWith(".")).Select(File.ReadAllText));
         }
 
-        [Fact]
-        public void Office365_ImportsEachKindIntoTheSameFolderPaths()
+        static string ImportToOffice365(string mailbox)
         {
-            string mailbox = Path.Combine(Import("toolStripButton2", dialog =>
+            return Path.Combine(Import("toolStripButton2", mailbox, dialog =>
             {
                 Ui.Find<TextBox>(dialog, "office365username").Text = "ann@contoso.com";
                 Ui.Find<TextBox>(dialog, "txtoffice365password").Text = "secret";
             }), "outlook.office365.com", "ann@contoso.com");
+        }
+
+        [Fact]
+        public void Office365_ImportsEachKindIntoTheSameFolderPaths()
+        {
+            string mailbox = ImportToOffice365(Ui.Mixed());
 
             string[] mails = Directory.GetFiles(Path.Combine(mailbox, "Inbox"), "*.eml");
             Assert.Equal(2, mails.Length);
@@ -52,13 +57,21 @@ namespace AlviVik.Tests
             Assert.Contains("Room 4", Items(Path.Combine(mailbox, "Calendar")));
             Assert.Contains("File report", Items(Path.Combine(mailbox, "Tasks")));
             Assert.Contains("IPM.StickyNote", Items(Path.Combine(mailbox, "Notes")));
-            Assert.Equal("", Items(Path.Combine(mailbox, "Journal")));
+            Assert.False(Directory.Exists(Path.Combine(mailbox, "Journal")));
+        }
+
+        [Fact]
+        public void Demo_ImportsThirtyItemsAFolder()
+        {
+            string mailbox = ImportToOffice365(Ui.Mailbox("<folder name=\"Inbox\" class=\"IPF.Note\">" + Ui.Mails(35) + "</folder>"));
+
+            Assert.Equal(30, Directory.GetFiles(Path.Combine(mailbox, "Inbox"), "*.eml").Length);
         }
 
         [Fact]
         public void LiveExchange_ImportsIntoTheUsersMailboxOnTheDomain()
         {
-            string mailbox = Path.Combine(Import("toolStripButton1", dialog =>
+            string mailbox = Path.Combine(Import("toolStripButton1", Ui.Mixed(), dialog =>
             {
                 Ui.Find<TextBox>(dialog, "txtDomainName").Text = "localhost";
                 Ui.Find<ComboBox>(dialog, "cmbExchangeVersion").SelectedItem = "Exchange2013";
