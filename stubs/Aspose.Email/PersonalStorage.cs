@@ -26,12 +26,9 @@ namespace Aspose.Email.Storage.Pst
         Outbox,
         SentItems,
         Drafts,
-        DeletedItems,
         Calendar,
         Contacts,
-        Journal,
-        Notes,
-        Tasks
+        Journal
     }
 
     public sealed class PersonalStorage : IDisposable
@@ -106,8 +103,6 @@ namespace Aspose.Email.Storage.Pst
                 case StandardIpmFolder.Calendar: containerClass = "IPF.Appointment"; break;
                 case StandardIpmFolder.Contacts: containerClass = "IPF.Contact"; break;
                 case StandardIpmFolder.Journal: containerClass = "IPF.Journal"; break;
-                case StandardIpmFolder.Notes: containerClass = "IPF.StickyNote"; break;
-                case StandardIpmFolder.Tasks: containerClass = "IPF.Task"; break;
                 default: containerClass = "IPF.Note"; break;
             }
             return top.AddSubFolder(name, containerClass);
