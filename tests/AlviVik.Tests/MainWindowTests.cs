@@ -27,6 +27,16 @@ namespace AlviVik.Tests
         }
 
         [Fact]
+        public void Exit_ClosesTheMainWindow()
+        {
+            Form1 form = Ui.Start();
+            Ui.Tool(form, "toolStripExit").PerformClick();
+            Application.DoEvents();
+
+            Assert.True(form.IsDisposed);
+        }
+
+        [Fact]
         public void Open_FillsTreeWithTickedFoldersCountsAndIcons()
         {
             using (Form1 form = Ui.Start())
