@@ -54,7 +54,7 @@ namespace AlviVik
             get { return progressValue; }
             set
             {
-                // The callers count past the maximum on a folder's last message; the bar clamps.
+                // A value outside the bar's range is clamped rather than thrown.
                 progressValue = value;
                 progressBar1.Value = Math.Min(progressBar1.Maximum, Math.Max(progressBar1.Minimum, value));
             }

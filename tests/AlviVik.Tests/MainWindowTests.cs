@@ -55,6 +55,21 @@ namespace AlviVik.Tests
         }
 
         [Fact]
+        public void Open_OfAFileThatIsNoMailboxShowsOnlyItsNode()
+        {
+            using (Form1 form = Ui.Start())
+            {
+                string path = Path.Combine(Ui.NewFolder(), "broken.pst");
+                File.WriteAllText(path, "not a mailbox");
+                Ui.Open(form, path);
+
+                TreeNode node = Ui.Find<TreeView>(form, "treeView1").Nodes.Cast<TreeNode>().Single();
+                Assert.Equal(path, node.Text);
+                Assert.Empty(node.Nodes);
+            }
+        }
+
+        [Fact]
         public void Open_RefusesAnEmptyPathAndAMissingFile()
         {
             using (Form1 form = Ui.Start())
