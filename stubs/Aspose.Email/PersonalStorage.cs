@@ -6,6 +6,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -301,28 +302,11 @@ namespace Aspose.Email.Storage.Pst
         }
     }
 
-    public sealed class FolderInfoCollection : IEnumerable<FolderInfo>
+    public sealed class FolderInfoCollection : ReadOnlyCollection<FolderInfo>
     {
-        private readonly List<FolderInfo> items;
-
         internal FolderInfoCollection(List<FolderInfo> items)
+            : base(items)
         {
-            this.items = items;
-        }
-
-        public int Count
-        {
-            get { return items.Count; }
-        }
-
-        public IEnumerator<FolderInfo> GetEnumerator()
-        {
-            return items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 
@@ -346,28 +330,11 @@ namespace Aspose.Email.Storage.Pst
         }
     }
 
-    public sealed class MessageInfoCollection : IEnumerable<MessageInfo>
+    public sealed class MessageInfoCollection : ReadOnlyCollection<MessageInfo>
     {
-        private readonly List<MessageInfo> items;
-
         internal MessageInfoCollection(List<MessageInfo> items)
+            : base(items)
         {
-            this.items = items;
-        }
-
-        public int Count
-        {
-            get { return items.Count; }
-        }
-
-        public IEnumerator<MessageInfo> GetEnumerator()
-        {
-            return items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 }

@@ -28,6 +28,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -304,23 +305,11 @@ namespace Microsoft.Exchange.WebServices.Data
         }
     }
 
-    public sealed class FindFoldersResults : IEnumerable<Folder>
+    public sealed class FindFoldersResults : ReadOnlyCollection<Folder>
     {
-        readonly List<Folder> folders;
-
-        internal FindFoldersResults(List<Folder> folders)
+        internal FindFoldersResults(List<Folder> items)
+            : base(items)
         {
-            this.folders = folders;
-        }
-
-        public IEnumerator<Folder> GetEnumerator()
-        {
-            return folders.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 
@@ -337,23 +326,11 @@ namespace Microsoft.Exchange.WebServices.Data
         public Contact Contact { get; }
     }
 
-    public sealed class NameResolutionCollection : IEnumerable<NameResolution>
+    public sealed class NameResolutionCollection : ReadOnlyCollection<NameResolution>
     {
-        readonly List<NameResolution> items;
-
         internal NameResolutionCollection(List<NameResolution> items)
+            : base(items)
         {
-            this.items = items;
-        }
-
-        public IEnumerator<NameResolution> GetEnumerator()
-        {
-            return items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 
