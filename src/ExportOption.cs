@@ -84,7 +84,7 @@ namespace AlviVik
             this.groupBox1.Controls.Add(this.rbHTML);
             this.groupBox1.Location = new System.Drawing.Point(12, 12);
             this.groupBox1.Name = "groupBox1";
-            this.groupBox1.Size = new System.Drawing.Size(424, 100);
+            this.groupBox1.Size = new System.Drawing.Size(484, 100);
             this.groupBox1.TabIndex = 0;
             this.groupBox1.TabStop = false;
             this.groupBox1.Text = "Save As";
@@ -104,7 +104,7 @@ namespace AlviVik
             // rbMSG
             // 
             this.rbMSG.AutoSize = true;
-            this.rbMSG.Location = new System.Drawing.Point(112, 22);
+            this.rbMSG.Location = new System.Drawing.Point(132, 22);
             this.rbMSG.Name = "rbMSG";
             this.rbMSG.Size = new System.Drawing.Size(49, 17);
             this.rbMSG.TabIndex = 1;
@@ -114,7 +114,7 @@ namespace AlviVik
             // rbVCF
             // 
             this.rbVCF.AutoSize = true;
-            this.rbVCF.Location = new System.Drawing.Point(212, 22);
+            this.rbVCF.Location = new System.Drawing.Point(252, 22);
             this.rbVCF.Name = "rbVCF";
             this.rbVCF.Size = new System.Drawing.Size(97, 17);
             this.rbVCF.TabIndex = 2;
@@ -124,7 +124,7 @@ namespace AlviVik
             // rbICS
             // 
             this.rbICS.AutoSize = true;
-            this.rbICS.Location = new System.Drawing.Point(312, 22);
+            this.rbICS.Location = new System.Drawing.Point(372, 22);
             this.rbICS.Name = "rbICS";
             this.rbICS.Size = new System.Drawing.Size(97, 17);
             this.rbICS.TabIndex = 3;
@@ -144,7 +144,7 @@ namespace AlviVik
             // rbMBOX
             // 
             this.rbMBOX.AutoSize = true;
-            this.rbMBOX.Location = new System.Drawing.Point(112, 60);
+            this.rbMBOX.Location = new System.Drawing.Point(132, 60);
             this.rbMBOX.Name = "rbMBOX";
             this.rbMBOX.Size = new System.Drawing.Size(56, 17);
             this.rbMBOX.TabIndex = 5;
@@ -154,7 +154,7 @@ namespace AlviVik
             // rbEMLX
             // 
             this.rbEMLX.AutoSize = true;
-            this.rbEMLX.Location = new System.Drawing.Point(212, 60);
+            this.rbEMLX.Location = new System.Drawing.Point(252, 60);
             this.rbEMLX.Name = "rbEMLX";
             this.rbEMLX.Size = new System.Drawing.Size(54, 17);
             this.rbEMLX.TabIndex = 6;
@@ -164,7 +164,7 @@ namespace AlviVik
             // rbHTML
             // 
             this.rbHTML.AutoSize = true;
-            this.rbHTML.Location = new System.Drawing.Point(312, 60);
+            this.rbHTML.Location = new System.Drawing.Point(372, 60);
             this.rbHTML.Name = "rbHTML";
             this.rbHTML.Size = new System.Drawing.Size(55, 17);
             this.rbHTML.TabIndex = 7;
@@ -184,12 +184,12 @@ namespace AlviVik
             // 
             this.txtDestination.Location = new System.Drawing.Point(12, 143);
             this.txtDestination.Name = "txtDestination";
-            this.txtDestination.Size = new System.Drawing.Size(333, 20);
+            this.txtDestination.Size = new System.Drawing.Size(393, 20);
             this.txtDestination.TabIndex = 2;
             // 
             // btnBrowse
             // 
-            this.btnBrowse.Location = new System.Drawing.Point(351, 141);
+            this.btnBrowse.Location = new System.Drawing.Point(411, 141);
             this.btnBrowse.Name = "btnBrowse";
             this.btnBrowse.Size = new System.Drawing.Size(85, 24);
             this.btnBrowse.TabIndex = 3;
@@ -199,7 +199,7 @@ namespace AlviVik
             // 
             // btnExport
             // 
-            this.btnExport.Location = new System.Drawing.Point(260, 180);
+            this.btnExport.Location = new System.Drawing.Point(320, 180);
             this.btnExport.Name = "btnExport";
             this.btnExport.Size = new System.Drawing.Size(85, 28);
             this.btnExport.TabIndex = 4;
@@ -209,7 +209,7 @@ namespace AlviVik
             // 
             // btnCancel
             // 
-            this.btnCancel.Location = new System.Drawing.Point(351, 180);
+            this.btnCancel.Location = new System.Drawing.Point(411, 180);
             this.btnCancel.Name = "btnCancel";
             this.btnCancel.Size = new System.Drawing.Size(85, 28);
             this.btnCancel.TabIndex = 5;
@@ -223,7 +223,7 @@ namespace AlviVik
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.BackColor = System.Drawing.Color.Gainsboro;
-            this.ClientSize = new System.Drawing.Size(448, 220);
+            this.ClientSize = new System.Drawing.Size(508, 230);
             this.ControlBox = false;
             this.Controls.Add(this.groupBox1);
             this.Controls.Add(this.label1);

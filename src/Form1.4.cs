@@ -147,6 +147,7 @@ namespace AlviVik
         /// </summary>
         private void ImportIntoOffice365orLiveExchangeServerLoadData(object sender, DoWorkEventArgs doWorkEventArgs)
         {
+            FolderHash.Clear();
 
             if (OFFICE365_SERVICE == null)
             {

@@ -84,6 +84,36 @@ namespace AlviVik.Tests
         }
 
         [Fact]
+        public void SecondImportInTheSameWindow_FillsItsOwnMailbox()
+        {
+            string root = Ui.NewFolder();
+            Environment.SetEnvironmentVariable("EWS_MAILBOX_ROOT", root);
+            using (Form1 form = Ui.Start())
+            {
+                Ui.Open(form, Ui.Mixed());
+                foreach (string[] run in new[] { new[] { "toolStripButton2", "", "ann@contoso.com" }, new[] { "toolStripButton1", "localhost", "administrator" } })
+                {
+                    Ui.Answer<ExportToOffice365>(dialog =>
+                    {
+                        if (run[1] != "")
+                        {
+                            Ui.Find<TextBox>(dialog, "txtDomainName").Text = run[1];
+                            Ui.Find<ComboBox>(dialog, "cmbExchangeVersion").SelectedItem = "Exchange2013";
+                        }
+                        Ui.Find<TextBox>(dialog, "office365username").Text = run[2];
+                        Ui.Find<TextBox>(dialog, "txtoffice365password").Text = "secret";
+                        Ui.Find<Button>(dialog, "button1").PerformClick();
+                    });
+                    Ui.Tool(form, run[0]).PerformClick();
+                    Ui.WaitForWorker();
+                }
+            }
+
+            Assert.Equal(2, Directory.GetFiles(Path.Combine(root, "outlook.office365.com", "ann@contoso.com", "Inbox"), "*.eml").Length);
+            Assert.Equal(2, Directory.GetFiles(Path.Combine(root, "localhost", "administrator", "Inbox"), "*.eml").Length);
+        }
+
+        [Fact]
         public void Office365_RefusesAnEmptyUserAndAnAddressWithoutAt()
         {
             string root = Ui.NewFolder();
