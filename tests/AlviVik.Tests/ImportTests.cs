@@ -9,20 +9,38 @@ namespace AlviVik.Tests
 {
     public class ImportTests
     {
-        static string Import(string tool, string mailbox, Action<ExportToOffice365> fill)
+        static readonly (string Tool, Action<ExportToOffice365> Fill) Office365 = ("toolStripButton2", dialog =>
+        {
+            Ui.Find<TextBox>(dialog, "office365username").Text = "ann@contoso.com";
+            Ui.Find<TextBox>(dialog, "txtoffice365password").Text = "secret";
+        });
+
+        static readonly (string Tool, Action<ExportToOffice365> Fill) LiveExchange = ("toolStripButton1", dialog =>
+        {
+            Ui.Find<TextBox>(dialog, "txtDomainName").Text = "localhost";
+            Ui.Find<ComboBox>(dialog, "cmbExchangeVersion").SelectedItem = "Exchange2013";
+            Ui.Find<TextBox>(dialog, "office365username").Text = "administrator";
+            Ui.Find<TextBox>(dialog, "txtoffice365password").Text = "secret";
+        });
+
+        /// <summary>Opens the mailbox and runs the given imports one after another in the same window; returns the mailboxes' root.</summary>
+        static string Import(string mailbox, params (string Tool, Action<ExportToOffice365> Fill)[] runs)
         {
             string root = Ui.NewFolder();
             Environment.SetEnvironmentVariable("EWS_MAILBOX_ROOT", root);
             using (Form1 form = Ui.Start())
             {
                 Ui.Open(form, mailbox);
-                Ui.Answer<ExportToOffice365>(dialog =>
+                foreach ((string Tool, Action<ExportToOffice365> Fill) run in runs)
                 {
-                    fill(dialog);
-                    Ui.Find<Button>(dialog, "button1").PerformClick();
-                });
-                Ui.Tool(form, tool).PerformClick();
-                Ui.WaitForWorker();
+                    Ui.Answer<ExportToOffice365>(dialog =>
+                    {
+                        run.Fill(dialog);
+                        Ui.Find<Button>(dialog, "button1").PerformClick();
+                    });
+                    Ui.Tool(form, run.Tool).PerformClick();
+                    Ui.WaitForWorker();
+                }
             }
             return root;
         }
@@ -34,11 +52,7 @@ namespace AlviVik.Tests
 
         static string ImportToOffice365(string mailbox)
         {
-            return Path.Combine(Import("toolStripButton2", mailbox, dialog =>
-            {
-                Ui.Find<TextBox>(dialog, "office365username").Text = "ann@contoso.com";
-                Ui.Find<TextBox>(dialog, "txtoffice365password").Text = "secret";
-            }), "outlook.office365.com", "ann@contoso.com");
+            return Path.Combine(Import(mailbox, Office365), "outlook.office365.com", "ann@contoso.com");
         }
 
         [Fact]
@@ -71,13 +85,7 @@ namespace AlviVik.Tests
         [Fact]
         public void LiveExchange_ImportsIntoTheUsersMailboxOnTheDomain()
         {
-            string mailbox = Path.Combine(Import("toolStripButton1", Ui.Mixed(), dialog =>
-            {
-                Ui.Find<TextBox>(dialog, "txtDomainName").Text = "localhost";
-                Ui.Find<ComboBox>(dialog, "cmbExchangeVersion").SelectedItem = "Exchange2013";
-                Ui.Find<TextBox>(dialog, "office365username").Text = "administrator";
-                Ui.Find<TextBox>(dialog, "txtoffice365password").Text = "secret";
-            }), "localhost", "administrator");
+            string mailbox = Path.Combine(Import(Ui.Mixed(), LiveExchange), "localhost", "administrator");
 
             Assert.Equal(2, Directory.GetFiles(Path.Combine(mailbox, "Inbox"), "*.eml").Length);
             Assert.Contains("Moss Ltd", Items(Path.Combine(mailbox, "Contacts")));
@@ -86,28 +94,7 @@ namespace AlviVik.Tests
         [Fact]
         public void SecondImportInTheSameWindow_FillsItsOwnMailbox()
         {
-            string root = Ui.NewFolder();
-            Environment.SetEnvironmentVariable("EWS_MAILBOX_ROOT", root);
-            using (Form1 form = Ui.Start())
-            {
-                Ui.Open(form, Ui.Mixed());
-                foreach (string[] run in new[] { new[] { "toolStripButton2", "", "ann@contoso.com" }, new[] { "toolStripButton1", "localhost", "administrator" } })
-                {
-                    Ui.Answer<ExportToOffice365>(dialog =>
-                    {
-                        if (run[1] != "")
-                        {
-                            Ui.Find<TextBox>(dialog, "txtDomainName").Text = run[1];
-                            Ui.Find<ComboBox>(dialog, "cmbExchangeVersion").SelectedItem = "Exchange2013";
-                        }
-                        Ui.Find<TextBox>(dialog, "office365username").Text = run[2];
-                        Ui.Find<TextBox>(dialog, "txtoffice365password").Text = "secret";
-                        Ui.Find<Button>(dialog, "button1").PerformClick();
-                    });
-                    Ui.Tool(form, run[0]).PerformClick();
-                    Ui.WaitForWorker();
-                }
-            }
+            string root = Import(Ui.Mixed(), Office365, LiveExchange);
 
             Assert.Equal(2, Directory.GetFiles(Path.Combine(root, "outlook.office365.com", "ann@contoso.com", "Inbox"), "*.eml").Length);
             Assert.Equal(2, Directory.GetFiles(Path.Combine(root, "localhost", "administrator", "Inbox"), "*.eml").Length);
