@@ -155,6 +155,7 @@ namespace AlviVik
             // 
             this.txtoffice365password.Location = new System.Drawing.Point(127, 111);
             this.txtoffice365password.Name = "txtoffice365password";
+            this.txtoffice365password.PasswordChar = '*';
             this.txtoffice365password.Size = new System.Drawing.Size(254, 20);
             this.txtoffice365password.TabIndex = 5;
             // 
@@ -274,6 +275,9 @@ namespace AlviVik
             // The connection runs on its own thread so that the blocking EWS and PowerShell calls
             // don't freeze the dialog. Results come back only through the shared fields set above.
             Thread thr365 = new Thread(ConnectOffice365);
+            // Connect and Cancel wait for this attempt, since the loop below lets clicks through.
+            button1.Enabled = false;
+            button2.Enabled = false;
             thr365.Start();
 
             // Keeps the UI thread pumping messages while the worker runs. The loop ends only once
@@ -283,6 +287,8 @@ namespace AlviVik
                 Application.DoEvents();
                 Thread.Sleep(100);
             }
+            button1.Enabled = true;
+            button2.Enabled = true;
         }
 
         private static bool ValidateIPv4(string ipString)
@@ -319,7 +325,7 @@ namespace AlviVik
                 else if (ValidateIPv4(sVerifiedDomainName))
                 {
                     // A literal IPv4 address is replaced by its reverse-resolved host name. If the
-                    // lookup throws, the catch below falls back to the local host name.
+                    // lookup throws, the catch below keeps the address as typed.
                     var hostEntry = System.Net.Dns.GetHostEntry(sVerifiedDomainName);
                     sVerifiedDomainName = hostEntry.HostName;
                 }
@@ -327,7 +333,7 @@ namespace AlviVik
             }
             catch (Exception ex)
             {
-                sVerifiedDomainName = System.Net.Dns.GetHostName();
+                sVerifiedDomainName = sDomain;
             }
 
             return sVerifiedDomainName;
@@ -423,6 +429,7 @@ namespace AlviVik
         {
             List<string> LST_Mailbox = new List<string>();
             sError = "";
+            Runspace runSpace = null;
             try
             {
                 Security();
@@ -462,7 +469,7 @@ namespace AlviVik
                 connectionInfo.MaximumConnectionRedirectionCount = 4;
 
                 // Create remote runspace.
-                Runspace runSpace = RunspaceFactory.CreateRunspace(connectionInfo);
+                runSpace = RunspaceFactory.CreateRunspace(connectionInfo);
 
                 // open it
                 runSpace.Open();
@@ -502,6 +509,13 @@ namespace AlviVik
             catch (Exception ex)
             {
                 sError = ex.Message;
+            }
+            finally
+            {
+                if (runSpace != null)
+                {
+                    runSpace.Dispose();
+                }
             }
 
             return LST_Mailbox;
@@ -668,9 +682,8 @@ namespace AlviVik
                 }
                 else
                 {
-                    // On failure the mode is cleared. The next Connect click therefore goes to the
-                    // Exchange server branch, which sets "LIVE" itself.
-                    OFFICE365_LIVEEXCHANGE = "";
+                    // On failure the mode stays "365", so the next Connect click tries the hosted
+                    // service again.
                     lbl365Connect.Text = "Not Connected";
                     MessageBox.Show("Unable to connect to Server. You can check Error Description: " + sOffice365ErrorDesc + "\n\n", pd.pd_title);
                 }
@@ -732,7 +745,7 @@ namespace AlviVik
                 }
                 else
                 {
-                    // Cleared on failure, matching the hosted branch.
+                    // Cleared on failure; the next Connect click sets "LIVE" again.
                     OFFICE365_LIVEEXCHANGE = "";
                     
                     MessageBox.Show("Unable to connect to Server. Please Verify the Domain or IP address of Exchange Server or User Name and Password that you have entered.\n\n Please Check Error Description: " + sOffice365ErrorDesc + "\n\n", pd.pd_title);

@@ -578,6 +578,7 @@ namespace AlviVik
                 FolderType = "IPF.Contact";
             }
             FolderInfo folderInfo = pst.RootFolder;
+            string PathFolderType = FolderType;
             foreach (string name in FolderArray)
             {
                 if (pst != null)
@@ -596,6 +597,9 @@ namespace AlviVik
                         }
                         if (!ISCreated)
                         {
+                            // Each folder made here starts from the type given for the path, not
+                            // from the one its parent was made with.
+                            FolderType = PathFolderType;
                             if (name == "Top-of-Information")
                             {
                                 FolderType = "IPF.Note";
@@ -637,13 +641,16 @@ namespace AlviVik
 
                     }
                     catch
-                    { }
+                    {
+                        break;
+                    }
                 }
             }
-            return pst.RootFolder.RetrieveFullPath();
+            return folderInfo.RetrieveFullPath();
         }
         private String initFolder(string FolderPath)
         {
+            currentFolder = null;
             try
             {
                 string[] FolderArray = FolderPath.Split('\\');
@@ -671,7 +678,10 @@ namespace AlviVik
 
                         }
                         catch
-                        { }
+                        {
+                            folderInfo = null;
+                            break;
+                        }
 
 
 

@@ -6,6 +6,7 @@ namespace AlviVik {
     using System.ComponentModel;
     using System.IO;
     using System.Text;
+    using System.Text.RegularExpressions;
     using System.Threading;
     using System.Windows.Forms;
 
@@ -27,8 +28,8 @@ namespace AlviVik {
             // A fixed half-second pause before any work starts; every export waits this long.
             Thread.Sleep(500);
             // The tree is disabled for the whole run so the checked set cannot change while
-            // FolderList is walked. It is enabled again only at the very end of this method, after
-            // the completion page is written.
+            // FolderList is walked. It is enabled again at the very end of this method, after the
+            // completion page is written, or by bwsaving_RunWorkerCompleted when the export fails.
             if (this.treeView1.InvokeRequired)
             {
                 this.treeView1.Invoke(new MethodInvoker(delegate() {
@@ -278,11 +279,7 @@ namespace AlviVik {
                                                 try
                                                 {
                                                     MapiMessage message = this.personalStorage1.ExtractMessage(info2);
-                                                    // The file name is the subject with only four
-                                                    // characters replaced (: \ ? /). Any other character
-                                                    // Windows forbids in a file name makes that save
-                                                    // throw, and the message is skipped silently.
-                                                    string str2 = message.Subject.Replace(":", " ").Replace(@"\", " ").Replace("?", " ").Replace("/", " ");
+                                                    string str2 = message.Subject;
                                                     if (export_mode == "vcf")
                                                     {
                                                         try
@@ -295,7 +292,7 @@ namespace AlviVik {
                                                             // items are dropped in vcf mode with nothing
                                                             // written.
                                                             contact = (MapiContact)message.ToMapiMessageItem();
-                                                            contact.Save(path + @"\" + str2 + ".vcf", Aspose.Email.Mapi.ContactSaveFormat.VCard);
+                                                            contact.Save(this.GetMessageFilePath(path, str2, ".vcf"), Aspose.Email.Mapi.ContactSaveFormat.VCard);
                                                         }
                                                         catch
                                                         {
@@ -310,7 +307,7 @@ namespace AlviVik {
                                                             // calendar items fail the cast and are skipped
                                                             // silently in ics mode.
                                                             calendar = (MapiCalendar)message.ToMapiMessageItem();
-                                                            calendar.Save(path + @"\" + str2 + ".ics", Aspose.Email.Calendar.AppointmentSaveFormat.Ics);
+                                                            calendar.Save(this.GetMessageFilePath(path, str2, ".ics"), Aspose.Email.Calendar.AppointmentSaveFormat.Ics);
                                                         }
                                                         catch
                                                         {
@@ -323,7 +320,7 @@ namespace AlviVik {
                                                             // msg mode saves every item class, contacts and
                                                             // appointments included, unlike the eml, mbox, emlx
                                                             // and html modes.
-                                                            message.Save(path + @"\" + str2 + ".msg");
+                                                            message.Save(this.GetMessageFilePath(path, str2, ".msg"));
                                                         }
                                                         catch
                                                         {
@@ -428,12 +425,7 @@ namespace AlviVik {
                                                     // count toward i and the trial limit.
                                                     if (!message.MessageClass.ToLower().Contains("contact") && !message.MessageClass.ToLower().Contains("task") && !message.MessageClass.ToLower().Contains("stickynote") && !message.MessageClass.ToLower().Contains("appointment") && !message.MessageClass.ToLower().Contains("activity"))
                                                     {
-                                                        // A message whose class passes the filter but whose
-                                                        // Subject is null throws on Replace. The catch below
-                                                        // then skips both the save and the progress update
-                                                        // for it.
-                                                        string str4 = message.Subject.Replace(":", " ").Replace(@"\", " ").Replace("?", " ").Replace("/", " ");
-                                                        message.Save(str3 + @"\" + str4 + ".eml", Aspose.Email.SaveOptions.DefaultEml);
+                                                        message.Save(this.GetMessageFilePath(str3, message.Subject, ".eml"), Aspose.Email.SaveOptions.DefaultEml);
                                                     }
                                                     if (this.treeView1.InvokeRequired)
                                                     {
@@ -550,8 +542,7 @@ namespace AlviVik {
                                                         MapiMessage message = this.personalStorage1.ExtractMessage(info4);
                                                         if (!message.MessageClass.ToLower().Contains("contact") && !message.MessageClass.ToLower().Contains("task") && !message.MessageClass.ToLower().Contains("stickynote") && !message.MessageClass.ToLower().Contains("appointment") && !message.MessageClass.ToLower().Contains("activity"))
                                                         {
-                                                            string str7 = message.Subject.Replace(":", " ").Replace(@"\", " ").Replace("?", " ").Replace("/", " ");
-                                                            string fileName = path2 + @"\" + str7 + ".eml";
+                                                            string fileName = this.GetMessageFilePath(path2, message.Subject, ".eml");
                                                             // Each message is first saved as a separate .eml
                                                             // file, then copied into the mbox and deleted. If
                                                             // the read or write fails, the .eml is left behind.
@@ -565,13 +556,15 @@ namespace AlviVik {
                                                                 {
                                                                     // Each entry starts with a "From - " separator line,
                                                                     // followed by the raw EML text and a blank CRLF
-                                                                    // line. Lines in the body that begin with "From "
-                                                                    // are written unchanged.
+                                                                    // line. A line that begins with "From " (after any
+                                                                    // '>') gets one more '>', so readers do not split
+                                                                    // the message there.
                                                                     string str10 = "From - ";
                                                                     string path = fileName;
                                                                     StreamReader reader = new StreamReader(path);
                                                                     string str12 = reader.ReadToEnd();
                                                                     reader.Close();
+                                                                    str12 = Regex.Replace(str12, "^(>*From )", ">$1", RegexOptions.Multiline);
                                                                     writer.Write(str10);
                                                                     writer.Write("\r\n");
                                                                     writer.Write(str12);
@@ -683,24 +676,25 @@ namespace AlviVik {
                                                     MapiMessage message = this.personalStorage1.ExtractMessage(info5);
                                                     if (!message.MessageClass.ToLower().Contains("contact") && !message.MessageClass.ToLower().Contains("task") && !message.MessageClass.ToLower().Contains("stickynote") && !message.MessageClass.ToLower().Contains("appointment") && !message.MessageClass.ToLower().Contains("activity"))
                                                     {
-                                                        string str14 = message.Subject.Replace(":", " ").Replace(@"\", " ").Replace("?", " ").Replace("/", " ");
-                                                        // The emlx branch never sets ProgressValue, so the
-                                                        // bar stays at its earlier value while only the
-                                                        // status text changes.
-                                                        message.Save(str13 + @"\" + str14 + ".emlx", Aspose.Email.SaveOptions.CreateSaveOptions(Aspose.Email.MailMessageSaveType.EmlxFormat));
+                                                        message.Save(this.GetMessageFilePath(str13, message.Subject, ".emlx"), Aspose.Email.SaveOptions.CreateSaveOptions(Aspose.Email.MailMessageSaveType.EmlxFormat));
                                                     }
                                                     if (this.treeView1.InvokeRequired)
                                                     {
                                                         this.treeView1.Invoke(new MethodInvoker(delegate() {
+                                                            this.alert.ProgressValue = i;
                                                             if (message.Subject != null)
                                                             {
                                                                 this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject.ToString() + " )";
                                                             }
                                                         }));
                                                     }
-                                                    else if (message.Subject != null)
+                                                    else
                                                     {
-                                                        this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject.ToString() + " )";
+                                                        this.alert.ProgressValue = i;
+                                                        if (message.Subject != null)
+                                                        {
+                                                            this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject.ToString() + " )";
+                                                        }
                                                     }
                                                 }
                                                 catch
@@ -776,10 +770,9 @@ namespace AlviVik {
                                                     MapiMessage message = this.personalStorage1.ExtractMessage(info6);
                                                     if (!message.MessageClass.ToLower().Contains("contact") && !message.MessageClass.ToLower().Contains("task") && !message.MessageClass.ToLower().Contains("stickynote") && !message.MessageClass.ToLower().Contains("appointment") && !message.MessageClass.ToLower().Contains("activity"))
                                                     {
-                                                        string str16 = message.Subject.Replace(":", " ").Replace(@"\", " ").Replace("?", " ").Replace("/", " ");
                                                         // html mode gets the same item-class filter as eml,
                                                         // so only mail-type messages are written.
-                                                        message.Save(str15 + @"\" + str16 + ".html", Aspose.Email.SaveOptions.DefaultHtml);
+                                                        message.Save(this.GetMessageFilePath(str15, message.Subject, ".html"), Aspose.Email.SaveOptions.DefaultHtml);
                                                     }
                                                     if (this.treeView1.InvokeRequired)
                                                     {
@@ -837,9 +830,10 @@ namespace AlviVik {
             }
             catch (Exception exception)
             {
-                // The user sees only the exception message, and the method carries on to write the
-                // completion page. An error therefore still ends with the "completed" notice.
+                // The user sees the exception message and no completion page;
+                // bwsaving_RunWorkerCompleted enables the tree again.
                 MessageBox.Show(exception.Message);
+                return;
             }
             // tempPath must end with a path separator, because "body.html" is appended without
             // one.

@@ -142,8 +142,8 @@ namespace AlviVik
 
         /// <summary>
         /// Runs on the background worker. For every checked tree node, it copies the folder's
-        /// messages into the same folder path on the cloud mailbox. Any failure is swallowed,
-        /// either per message, per folder, or for the whole run.
+        /// messages into the same folder path on the cloud mailbox. A failure per message or per
+        /// folder is passed over; one that ends the whole run is shown.
         /// </summary>
         private void ImportIntoOffice365orLiveExchangeServerLoadData(object sender, DoWorkEventArgs doWorkEventArgs)
         {
@@ -189,6 +189,10 @@ namespace AlviVik
                             {
                                 alert.ProgressStyle = ProgressBarStyle.Marquee;
                             }
+                            if (abortProcess)
+                            {
+                                break;
+                            }
                             if (ClsFolder.TreeNode.Checked)
                             {
                                 FolderInfo folderInfo = personalStorage.GetFolderById(ClsFolder.folderInfo.EntryId);
@@ -227,6 +231,10 @@ namespace AlviVik
                                         int i = 0; int counter = messageInfoCollection.Count;
                                         foreach (Aspose.Email.Storage.Pst.MessageInfo msgInfo in messageInfoCollection)
                                         {
+                                            if (abortProcess)
+                                            {
+                                                break;
+                                            }
                                             // A demo copy stops once 30 messages have been
                                             // handled; i only counts messages that went through
                                             // without error.
@@ -311,7 +319,10 @@ namespace AlviVik
                     }
 
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                }
             }
         }
 
@@ -433,9 +444,9 @@ namespace AlviVik
                 }
                 else
                 {
-                    // If an earlier level could not be resolved, curFolder is null and
-                    // curFolder.Id throws here.
-                    ret = Form1.GetOffice365Folder(curFolder.Id, folders[i], folderType, ref m_service);
+                    // If an earlier level could not be resolved, curFolder is null and no deeper
+                    // level is made.
+                    ret = curFolder == null ? null : Form1.GetOffice365Folder(curFolder.Id, folders[i], folderType, ref m_service);
                     curFolder = ret;
                 }
             }
@@ -443,8 +454,8 @@ namespace AlviVik
         }
         /// <summary>
         /// Resolves a slash-separated folder path to a server folder, with FolderHash as a cache.
-        /// Each path is created or looked up only once per run. A null result is cached as well; a
-        /// later call then fails to Add that path again and ends in the MessageBox.
+        /// Each path is created or looked up only once per run. A null result is cached as well, so
+        /// a folder that cannot be had is not tried again for each of its messages.
         /// </summary>
         void CheckAndGetFolderID(string folderpath, string folderType, ExchangeService service_local, ref Folder folder)
         {
@@ -459,7 +470,7 @@ namespace AlviVik
                 }
                 catch (Exception ex) { }
 
-                if (FOLD == null)
+                if (!FolderHash.ContainsKey(folderpath))
                 {
                     folder = CreateOffice365Folder(folderpath, folderType, ref service_local);
                     FolderHash.Add(folderpath, folder);
@@ -500,8 +511,8 @@ namespace AlviVik
 
 
         /// <summary>
-        /// Uploads one MAPI message by saving it as EML and handing the raw MIME to EWS. Any
-        /// exception is swallowed, so the caller cannot tell whether the upload happened.
+        /// Uploads one MAPI message by saving it as EML and handing the raw MIME to EWS. A save
+        /// that fails is shown with the server's reason; any other exception is swallowed.
         /// </summary>
         private void ImportMailItems(ExchangeService service, FolderId folder, Aspose.Email.Mapi.MapiMessage message)
         {
@@ -551,8 +562,8 @@ namespace AlviVik
                     try
                     {
                         // Save creates the item in the target folder. If it throws, Update is
-                        // tried, and then tried once more. All failures are swallowed, so a
-                        // message that cannot be stored is skipped silently.
+                        // tried, and then tried once more. If those fail too, the reason the save
+                        // failed is shown.
                         em.Save(folder);
                     }
                     catch (Exception E888)
@@ -568,7 +579,10 @@ namespace AlviVik
                                 em.Update(ConflictResolutionMode.AutoResolve);
                             }
                         }
-                        catch { }
+                        catch
+                        {
+                            MessageBox.Show(E888.Message);
+                        }
 
                     }
                     em = null;

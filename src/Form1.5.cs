@@ -138,13 +138,10 @@ namespace AlviVik
                     }
 
                     var HomeAddressCountryCode = mapicontact.PhysicalAddresses.HomeAddress.CountryCode;
-                    if (!String.IsNullOrEmpty(HomeAddressCountryCode))
+                    if (!String.IsNullOrEmpty(HomeAddressCountryCode) && String.IsNullOrEmpty(HomeAdressCountry))
                     {
-                        // This appends to the value set from Country rather than replacing it. If
-                        // both are present, the result is the two strings run together with no
-                        // separator. If only the code is present, it is appended to whatever
-                        // CountryOrRegion already held.
-                        physicalAddressHome.CountryOrRegion += HomeAddressCountryCode;
+                        // The code stands in for the country only when the item has no country name.
+                        physicalAddressHome.CountryOrRegion = HomeAddressCountryCode;
                     }
 
                     var HomePostalCode = mapicontact.PhysicalAddresses.HomeAddress.PostalCode;
@@ -467,9 +464,8 @@ namespace AlviVik
                         try
                         {
                             // Reached only when Save throws. An item that was never saved has no
-                            // server identity, so Update is expected to fail as well. The
-                            // exception from the retry is swallowed by the enclosing catch, so a
-                            // contact that fails twice is dropped without any notice.
+                            // server identity, so Update is expected to fail as well. Then the
+                            // enclosing catch shows why the save failed.
                             contact.Update(ConflictResolutionMode.AutoResolve);
                         }
                         catch
@@ -482,7 +478,7 @@ namespace AlviVik
                     }
                     catch
                     {
-
+                        MessageBox.Show(Ex.Message);
                     }
 
                 }
@@ -497,8 +493,8 @@ namespace AlviVik
 
         /// <summary>
         /// Copies body, attachments, start, end, subject and location. Any failure in the copy
-        /// block is swallowed, so a partly filled appointment is still saved. Every exception,
-        /// including one from the retry, is swallowed, so failed items leave no trace.
+        /// block is swallowed, so a partly filled appointment is still saved. When the save and
+        /// its retries fail, the reason the save failed is shown.
         /// </summary>
         private static void ImportAppointmentItems(ExchangeService service, FolderId folder, MapiMessage message)
         {
@@ -553,7 +549,10 @@ namespace AlviVik
                         }
 
                     }
-                    catch (Exception Ex1) { }
+                    catch (Exception Ex1)
+                    {
+                        MessageBox.Show(Ex.Message);
+                    }
 
                 }
             }
@@ -589,13 +588,19 @@ namespace AlviVik
                 {
                     try
                     {
-                        // This retry sits outside any inner catch, so if the second Update throws,
-                        // the outer empty catch swallows it.
+                        // When the second Update throws too, the reason the save failed is shown.
                         appointment.Update(ConflictResolutionMode.AutoResolve);
                     }
                     catch
                     {
-                        appointment.Update(ConflictResolutionMode.AutoResolve);
+                        try
+                        {
+                            appointment.Update(ConflictResolutionMode.AutoResolve);
+                        }
+                        catch
+                        {
+                            MessageBox.Show(Ex.Message);
+                        }
                     }
                 }
             }
@@ -664,8 +669,7 @@ namespace AlviVik
 
         /// <summary>
         /// Builds a server task from an offline task item: body, attachments, start date, subject
-        /// and due date. Field errors are ignored, and save errors are retried once and then
-        /// swallowed.
+        /// and due date. Field errors are ignored, and save errors are retried, then shown.
         /// </summary>
         private static void ImportTaskItems(ExchangeService service, FolderId folder, MapiMessage message)
         {
@@ -711,7 +715,14 @@ namespace AlviVik
                     }
                     catch
                     {
-                        apponintment.Update(ConflictResolutionMode.AutoResolve);
+                        try
+                        {
+                            apponintment.Update(ConflictResolutionMode.AutoResolve);
+                        }
+                        catch
+                        {
+                            MessageBox.Show(Ex.Message);
+                        }
                     }
 
                 }

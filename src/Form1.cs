@@ -389,6 +389,23 @@ namespace AlviVik
 
         }
 
+        // The path of a new file in folder for a message: its subject, each character that a file
+        // name may not hold turned into a space, with " (2)", " (3)"... added when the name is taken.
+        private string GetMessageFilePath(string folder, string subject, string extension)
+        {
+            string name = subject ?? "";
+            foreach (char c in new string(Path.GetInvalidFileNameChars()) + ":\\?/*\"<>|")
+            {
+                name = name.Replace(c, ' ');
+            }
+            string path = folder + @"\" + name + extension;
+            for (int n = 2; File.Exists(path); n++)
+            {
+                path = folder + @"\" + name + " (" + n + ")" + extension;
+            }
+            return path;
+        }
+
 
         private int GetImageIndex(string FolderName, string FolderClass)
         {
@@ -613,8 +630,9 @@ namespace AlviVik
 
                     }
                 }
-                catch 
+                catch (Exception ee)
                 {
+                    MessageBox.Show(ee.Message);
                 }
 
 

@@ -46,6 +46,25 @@ namespace AlviVik.Tests
         }
 
         [Fact]
+        public void Pst_GivesAFolderWithoutClassTheClassOfItsNameUnderANewParent()
+        {
+            string destination;
+            using (Form1 form = Ui.Start())
+            {
+                Ui.Open(form, Ui.Mailbox("<folder name=\"Archive\" class=\"IPF.Note\"><folder name=\"Tasks\"><message class=\"IPM.Task\">"
+                    + "<prop name=\"Subject\">File report</prop></message></folder></folder>"));
+                Ui.Node(form, "Archive").Checked = false;
+                destination = Ui.Export(form, "rbPST");
+            }
+
+            using (Form1 form = Ui.Start())
+            {
+                Ui.Open(form, Ui.Files(destination, "*.pst").Single());
+                Assert.Equal(13, Ui.Node(form, "Tasks").ImageIndex);
+            }
+        }
+
+        [Fact]
         public void Msg_WritesEveryItemAsAnOutlookMessage()
         {
             string[] files = Ui.Files(ExportMixed("rbMSG"), "*.msg");
@@ -92,6 +111,20 @@ namespace AlviVik.Tests
             Assert.Contains("bob@example.com", budget);
             Assert.Contains("budget.txt", budget);
             Assert.Contains("Saving Process has been completed", File.ReadAllText(Path.Combine(Path.GetTempPath(), "AlviVik", "body.html")));
+        }
+
+        [Fact]
+        public void Eml_KeepsMailsOfOneSubjectAndMailsWithoutOne()
+        {
+            string destination;
+            using (Form1 form = Ui.Start())
+            {
+                Ui.Open(form, Ui.Mailbox("<folder name=\"Inbox\" class=\"IPF.Note\">" + Ui.Mail("Report") + Ui.Mail("Report")
+                    + "<message class=\"IPM.Note\"><prop name=\"Body\">No subject here</prop></message></folder>"));
+                destination = Ui.Export(form, "rbEML");
+            }
+
+            Assert.Equal(new[] { ".eml", "Report (2).eml", "Report.eml" }, Names(Ui.Files(destination, "*.eml")));
         }
 
         [Fact]

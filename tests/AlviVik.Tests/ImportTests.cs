@@ -26,7 +26,11 @@ namespace AlviVik.Tests
         /// <summary>Opens the mailbox and runs the given imports one after another in the same window; returns the mailboxes' root.</summary>
         static string Import(string mailbox, params (string Tool, Action<ExportToOffice365> Fill)[] runs)
         {
-            string root = Ui.NewFolder();
+            return Import(mailbox, Ui.NewFolder(), runs);
+        }
+
+        static string Import(string mailbox, string root, params (string Tool, Action<ExportToOffice365> Fill)[] runs)
+        {
             Environment.SetEnvironmentVariable("EWS_MAILBOX_ROOT", root);
             using (Form1 form = Ui.Start())
             {
@@ -68,6 +72,7 @@ namespace AlviVik.Tests
             Assert.Contains("+1 555 0100", contacts);
             Assert.Contains("dee@example.com", contacts);
             Assert.Contains("Springfield", contacts);
+            Assert.Contains("PhysicalAddresses.Home.CountryOrRegion: Ireland\n", contacts);
             Assert.Contains("Room 4", Items(Path.Combine(mailbox, "Calendar")));
             Assert.Contains("File report", Items(Path.Combine(mailbox, "Tasks")));
             Assert.Contains("IPM.StickyNote", Items(Path.Combine(mailbox, "Notes")));
@@ -101,6 +106,106 @@ namespace AlviVik.Tests
         }
 
         [Fact]
+        public void Office365_ConnectsOnASecondTryAfterAFailedOne()
+        {
+            // A file where the mailboxes' root would go makes the first connection fail.
+            string blocker = Path.Combine(Ui.NewFolder(), "blocker");
+            File.WriteAllText(blocker, "");
+            Environment.SetEnvironmentVariable("EWS_MAILBOX_ROOT", Path.Combine(blocker, "root"));
+            List<string> said = new List<string>();
+            using (Form1 form = Ui.Start())
+            {
+                Ui.Open(form, Ui.Mixed());
+                Ui.Answer<ExportToOffice365>(dialog =>
+                {
+                    Office365.Fill(dialog);
+                    Ui.AnswerMessage(said);
+                    Ui.Find<Button>(dialog, "button1").PerformClick();
+                    File.Delete(blocker);
+                    using (Ui.AnswerMessage(said))
+                    {
+                        Ui.Find<Button>(dialog, "button1").PerformClick();
+                    }
+                    if (said.Count > 1)
+                    {
+                        Ui.Find<Button>(dialog, "button2").PerformClick();
+                    }
+                });
+                Ui.Tool(form, "toolStripButton2").PerformClick();
+                Ui.WaitForWorker();
+            }
+
+            Assert.StartsWith("TorviNia Exchange OST Recovery Software|Unable to connect to Server.", said.Single());
+            Assert.Equal(2, Directory.GetFiles(Path.Combine(blocker, "root", "outlook.office365.com", "ann@contoso.com", "Inbox"), "*.eml").Length);
+        }
+
+        [Fact]
+        public void Import_ShowsWhyEachKindOfItemCouldNotBeSaved()
+        {
+            string root = Ui.NewFolder();
+            string mailbox = Path.Combine(root, "outlook.office365.com", "ann@contoso.com");
+            // A folder where the first item's file would go makes the server refuse that save.
+            Directory.CreateDirectory(Path.Combine(mailbox, "Inbox", "1.eml"));
+            foreach (string folder in new[] { "Contacts", "Calendar", "Tasks", "Notes" })
+            {
+                Directory.CreateDirectory(Path.Combine(mailbox, folder, "1.item"));
+            }
+            List<string> said = new List<string>();
+            using (Ui.AnswerMessage(said, every: true))
+            {
+                Import(Ui.Mixed(), root, Office365);
+            }
+
+            Assert.Equal(2, said.Count(text => text.Contains(Path.Combine("Inbox", "1.eml"))));
+            foreach (string folder in new[] { "Contacts", "Calendar", "Tasks", "Notes" })
+            {
+                Assert.Single(said, text => text.Contains(Path.Combine(folder, "1.item")));
+            }
+        }
+
+        [Fact]
+        public void Import_GoesOnPastAFolderThatCannotBeMade()
+        {
+            string root = Ui.NewFolder();
+            string mailbox = Path.Combine(root, "outlook.office365.com", "ann@contoso.com");
+            Directory.CreateDirectory(mailbox);
+            File.WriteAllText(Path.Combine(mailbox, "Inbox"), "");
+            List<string> said = new List<string>();
+            using (Ui.AnswerMessage(said, every: true))
+            {
+                Import(Ui.Mailbox("<folder name=\"Inbox\" class=\"IPF.Note\">" + Ui.Mails(2) + "<folder name=\"Work\" class=\"IPF.Note\">" + Ui.Mails(2) + "</folder></folder>"
+                    + "<folder name=\"Archive\" class=\"IPF.Note\">" + Ui.Mails(1) + "</folder>"), root, Office365);
+            }
+
+            Assert.Empty(said);
+            Assert.Single(Directory.GetFiles(Path.Combine(mailbox, "Archive"), "*.eml"));
+        }
+
+        [Fact]
+        public void Cancel_InTheProgressWindowStopsTheImport()
+        {
+            string root = Ui.NewFolder();
+            Environment.SetEnvironmentVariable("EWS_MAILBOX_ROOT", root);
+            using (Form1 form = Ui.Start())
+            {
+                Ui.Open(form, Ui.Mailbox(string.Concat(Enumerable.Range(1, 3).Select(n => "<folder name=\"Box" + n + "\" class=\"IPF.Note\">" + Ui.Mails(20) + "</folder>"))));
+                // The import enables the tree when it ends, cancelled or not.
+                TreeView tree = Ui.Find<TreeView>(form, "treeView1");
+                tree.Enabled = false;
+                Ui.Answer<ExportToOffice365>(dialog =>
+                {
+                    Ui.Answer<AlertForm>(alert => Ui.Find<Button>(alert, "buttonCancel").PerformClick());
+                    Office365.Fill(dialog);
+                    Ui.Find<Button>(dialog, "button1").PerformClick();
+                });
+                Ui.Tool(form, "toolStripButton2").PerformClick();
+                Ui.WaitFor(() => tree.Enabled);
+            }
+
+            Assert.True(Ui.Files(root, "*.eml").Length < 20);
+        }
+
+        [Fact]
         public void Office365_RefusesAnEmptyUserAndAnAddressWithoutAt()
         {
             string root = Ui.NewFolder();
@@ -110,9 +215,11 @@ namespace AlviVik.Tests
                 Ui.Open(form, Ui.Mixed());
                 List<string> said = new List<string>();
                 bool stayedOpen = false;
+                bool masked = false;
                 Ui.Answer<ExportToOffice365>(dialog =>
                 {
                     Ui.Find<TextBox>(dialog, "txtoffice365password").Text = "secret";
+                    masked = Ui.Find<TextBox>(dialog, "txtoffice365password").PasswordChar != '\0';
                     Ui.AnswerMessage(said);
                     Ui.Find<Button>(dialog, "button1").PerformClick();
                     Ui.Find<TextBox>(dialog, "office365username").Text = "ann.contoso.com";
@@ -124,6 +231,7 @@ namespace AlviVik.Tests
                 Ui.Tool(form, "toolStripButton2").PerformClick();
 
                 Assert.True(stayedOpen);
+                Assert.True(masked);
                 Assert.Equal(new[] { "TorviNia Exchange OST Recovery Software|Enter Office 365 Email-address", "TorviNia Exchange OST Recovery Software|Enter a valid Office 365 Email-address." }, said);
                 Assert.Empty(Directory.GetFileSystemEntries(root));
             }

@@ -55,14 +55,19 @@ namespace AlviVik.Tests
         }
 
         [Fact]
-        public void Open_OfAFileThatIsNoMailboxShowsOnlyItsNode()
+        public void Open_OfAFileThatIsNoMailboxSaysSoAndShowsOnlyItsNode()
         {
             using (Form1 form = Ui.Start())
             {
                 string path = Path.Combine(Ui.NewFolder(), "broken.pst");
                 File.WriteAllText(path, "not a mailbox");
-                Ui.Open(form, path);
+                List<string> said = new List<string>();
+                using (Ui.AnswerMessage(said))
+                {
+                    Ui.Open(form, path);
+                }
 
+                Assert.Contains("Not a mailbox file", said.Single());
                 TreeNode node = Ui.Find<TreeView>(form, "treeView1").Nodes.Cast<TreeNode>().Single();
                 Assert.Equal(path, node.Text);
                 Assert.Empty(node.Nodes);

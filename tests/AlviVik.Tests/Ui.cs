@@ -63,8 +63,11 @@ namespace AlviVik.Tests
             WaitFor(() => !Application.OpenForms.OfType<AlertForm>().Any());
         }
 
-        /// <summary>Answers the next visible form that match accepts, once, while a modal loop runs.</summary>
-        public static void Answer(Func<Form, bool> match, Action<Form> fill)
+        /// <summary>
+        /// Answers the next visible form that match accepts while a modal loop runs: once, or with
+        /// every set, each one until the timer handed back is disposed.
+        /// </summary>
+        public static System.Windows.Forms.Timer Answer(Func<Form, bool> match, Action<Form> fill, bool every = false)
         {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
             timer.Interval = 50;
@@ -73,12 +76,16 @@ namespace AlviVik.Tests
                 Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && match(f));
                 if (form != null)
                 {
-                    timer.Stop();
-                    timer.Dispose();
+                    if (!every)
+                    {
+                        timer.Stop();
+                        timer.Dispose();
+                    }
                     fill(form);
                 }
             };
             timer.Start();
+            return timer;
         }
 
         public static void Answer<T>(Action<T> fill) where T : Form
@@ -86,15 +93,15 @@ namespace AlviVik.Tests
             Answer(f => f is T, f => fill((T)f));
         }
 
-        /// <summary>Closes the next message box and hands back its text into the list given.</summary>
-        public static void AnswerMessage(List<string> said)
+        /// <summary>Closes the next message box (with every set, each one) and hands back its text into the list given.</summary>
+        public static System.Windows.Forms.Timer AnswerMessage(List<string> said, bool every = false)
         {
-            Answer(f => f.GetType().Name == "MessageBoxForm", f =>
+            return Answer(f => f.GetType().Name == "MessageBoxForm", f =>
             {
                 FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                 said.Add(f.Text + "|" + (text == null ? "" : (string)text.GetValue(f)));
                 f.Close();
-            });
+            }, every);
         }
 
         /// <summary>Opens the mailbox through toolbar Open and the browse dialog, and waits for the scan.</summary>
@@ -168,7 +175,8 @@ namespace AlviVik.Tests
                 + "<prop name=\"NameInfo.DisplayName\">Dee Moss</prop><prop name=\"NameInfo.GivenName\">Dee</prop><prop name=\"NameInfo.Surname\">Moss</prop>"
                 + "<prop name=\"ProfessionalInfo.CompanyName\">Moss Ltd</prop><prop name=\"Telephones.MobileTelephoneNumber\">+1 555 0100</prop>"
                 + "<prop name=\"ElectronicAddresses.Email1.EmailAddress\">dee@example.com</prop>"
-                + "<prop name=\"PhysicalAddresses.HomeAddress.City\">Springfield</prop></message></folder>"
+                + "<prop name=\"PhysicalAddresses.HomeAddress.City\">Springfield</prop><prop name=\"PhysicalAddresses.HomeAddress.Country\">Ireland</prop>"
+                + "<prop name=\"PhysicalAddresses.HomeAddress.CountryCode\">IE</prop></message></folder>"
                 + "<folder name=\"Calendar\" class=\"IPF.Appointment\"><message class=\"IPM.Appointment\"><prop name=\"Subject\">Review</prop>"
                 + "<prop name=\"StartDate\">2026-03-02T10:00:00</prop><prop name=\"EndDate\">2026-03-02T11:00:00</prop>"
                 + "<prop name=\"Location\">Room 4</prop></message></folder>"
