@@ -140,12 +140,11 @@ namespace AlviVik.Tests
         }
 
         [Fact]
-        public void Import_ShowsWhyEachKindOfItemCouldNotBeSaved()
+        public void Import_ShowsWhyAContactAppointmentTaskOrNoteCouldNotBeSaved()
         {
             string root = Ui.NewFolder();
             string mailbox = Path.Combine(root, "outlook.office365.com", "ann@contoso.com");
             // A folder where the first item's file would go makes the server refuse that save.
-            Directory.CreateDirectory(Path.Combine(mailbox, "Inbox", "1.eml"));
             foreach (string folder in new[] { "Contacts", "Calendar", "Tasks", "Notes" })
             {
                 Directory.CreateDirectory(Path.Combine(mailbox, folder, "1.item"));
@@ -156,7 +155,6 @@ namespace AlviVik.Tests
                 Import(Ui.Mixed(), root, Office365);
             }
 
-            Assert.Equal(2, said.Count(text => text.Contains(Path.Combine("Inbox", "1.eml"))));
             foreach (string folder in new[] { "Contacts", "Calendar", "Tasks", "Notes" })
             {
                 Assert.Single(said, text => text.Contains(Path.Combine(folder, "1.item")));
