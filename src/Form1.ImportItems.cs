@@ -26,7 +26,6 @@ namespace AlviVik
                 // in its own try block, so one group that throws loses only its own fields and the
                 // rest are still copied before the save.
                 Contact contact = new Contact(service);
-                MapiContact mapicontact = new MapiContact();
                 PhysicalAddressEntry physicalAddressHome = new PhysicalAddressEntry();
                 PhysicalAddressEntry physicalAddressWork = new PhysicalAddressEntry();
                 PhysicalAddressEntry physicalAddressOther = new PhysicalAddressEntry();
@@ -36,7 +35,7 @@ namespace AlviVik
 
                 // The cast throws when the item is not a contact. That exception reaches the outer
                 // catch, which shows its message to the user, and nothing is saved.
-                mapicontact = (MapiContact)message.ToMapiMessageItem();
+                MapiContact mapicontact = (MapiContact)message.ToMapiMessageItem();
 
                 //Display Name
                 var displayName = mapicontact.NameInfo.DisplayName;
@@ -65,10 +64,10 @@ namespace AlviVik
 
                 try
                 {
-                    var businessAddress = mapicontact.ProfessionalInfo.CompanyName;
-                    if (!String.IsNullOrEmpty(businessAddress))
+                    var companyName = mapicontact.ProfessionalInfo.CompanyName;
+                    if (!String.IsNullOrEmpty(companyName))
                     {
-                        contact.CompanyName = businessAddress;
+                        contact.CompanyName = companyName;
                     }
 
                     var businessDepartment = mapicontact.ProfessionalInfo.DepartmentName;
@@ -131,14 +130,14 @@ namespace AlviVik
                         physicalAddressHome.City = HomeAddressCity;
                     }
 
-                    var HomeAdressCountry = mapicontact.PhysicalAddresses.HomeAddress.Country;
-                    if (!String.IsNullOrEmpty(HomeAdressCountry))
+                    var HomeAddressCountry = mapicontact.PhysicalAddresses.HomeAddress.Country;
+                    if (!String.IsNullOrEmpty(HomeAddressCountry))
                     {
-                        physicalAddressHome.CountryOrRegion = HomeAdressCountry;
+                        physicalAddressHome.CountryOrRegion = HomeAddressCountry;
                     }
 
                     var HomeAddressCountryCode = mapicontact.PhysicalAddresses.HomeAddress.CountryCode;
-                    if (!String.IsNullOrEmpty(HomeAddressCountryCode) && String.IsNullOrEmpty(HomeAdressCountry))
+                    if (!String.IsNullOrEmpty(HomeAddressCountryCode) && String.IsNullOrEmpty(HomeAddressCountry))
                     {
                         // The code stands in for the country only when the item has no country name.
                         physicalAddressHome.CountryOrRegion = HomeAddressCountryCode;
@@ -166,10 +165,10 @@ namespace AlviVik
                     }
 
 
-                    var StreetAddress2 = mapicontact.PhysicalAddresses.WorkAddress.Address;
-                    if (!String.IsNullOrEmpty(StreetAddress2))
+                    var WorkStreetAddress = mapicontact.PhysicalAddresses.WorkAddress.Address;
+                    if (!String.IsNullOrEmpty(WorkStreetAddress))
                     {
-                        physicalAddressWork.Street = StreetAddress2;
+                        physicalAddressWork.Street = WorkStreetAddress;
                     }
 
                     var City = mapicontact.PhysicalAddresses.WorkAddress.City;
@@ -203,22 +202,22 @@ namespace AlviVik
                     }
 
 
-                    var OtherBusinessAddress = mapicontact.PhysicalAddresses.OtherAddress.Address;
-                    if (!String.IsNullOrEmpty(OtherBusinessAddress))
+                    var OtherStreetAddress = mapicontact.PhysicalAddresses.OtherAddress.Address;
+                    if (!String.IsNullOrEmpty(OtherStreetAddress))
                     {
-                        physicalAddressOther.Street = OtherBusinessAddress;
+                        physicalAddressOther.Street = OtherStreetAddress;
                     }
 
-                    var OtherBusinessCity = mapicontact.PhysicalAddresses.OtherAddress.City;
-                    if (!String.IsNullOrEmpty(OtherBusinessCity))
+                    var OtherCity = mapicontact.PhysicalAddresses.OtherAddress.City;
+                    if (!String.IsNullOrEmpty(OtherCity))
                     {
-                        physicalAddressOther.City = OtherBusinessCity;
+                        physicalAddressOther.City = OtherCity;
                     }
 
-                    var OtherBusinessCountry = mapicontact.PhysicalAddresses.OtherAddress.Country;
-                    if (!String.IsNullOrEmpty(OtherBusinessCountry))
+                    var OtherCountry = mapicontact.PhysicalAddresses.OtherAddress.Country;
+                    if (!String.IsNullOrEmpty(OtherCountry))
                     {
-                        physicalAddressOther.CountryOrRegion = OtherBusinessCountry;
+                        physicalAddressOther.CountryOrRegion = OtherCountry;
                     }
 
                     var OtherPostalCode = mapicontact.PhysicalAddresses.OtherAddress.PostalCode;
@@ -343,19 +342,16 @@ namespace AlviVik
                         contact.PhoneNumbers[PhoneNumberKey.Callback] = callbackTelephoneNumber;
                     }
 
-                    var businessFax = mapicontact.ElectronicAddresses.HomeFax.FaxNumber;
-                    if (!String.IsNullOrEmpty(businessFax))
-                    {
-                        // The local names are swapped here: businessFax holds the home fax and
-                        // goes to HomeFax, and homeFax holds the business fax. The source and
-                        // target keys match each other, so only the variable names mislead.
-                        contact.PhoneNumbers[PhoneNumberKey.HomeFax] = businessFax;
-                    }
-
-                    var homeFax = mapicontact.ElectronicAddresses.BusinessFax.FaxNumber;
+                    var homeFax = mapicontact.ElectronicAddresses.HomeFax.FaxNumber;
                     if (!String.IsNullOrEmpty(homeFax))
                     {
-                        contact.PhoneNumbers[PhoneNumberKey.BusinessFax] = homeFax;
+                        contact.PhoneNumbers[PhoneNumberKey.HomeFax] = homeFax;
+                    }
+
+                    var businessFax = mapicontact.ElectronicAddresses.BusinessFax.FaxNumber;
+                    if (!String.IsNullOrEmpty(businessFax))
+                    {
+                        contact.PhoneNumbers[PhoneNumberKey.BusinessFax] = businessFax;
                     }
 
                     var carTelephoneNumber = mapicontact.Telephones.CarTelephoneNumber;
@@ -501,18 +497,17 @@ namespace AlviVik
             try
             {
                 Appointment appointment = new Appointment(service);
-                MapiCalendar apointment = new MapiCalendar();
                 try
                 {
-                    apointment = (MapiCalendar)message.ToMapiMessageItem();
+                    MapiCalendar mapiCalendar = (MapiCalendar)message.ToMapiMessageItem();
 
-                    appointment.Body = apointment.Body;
+                    appointment.Body = mapiCalendar.Body;
 
                     // Each attachment is added in its own try block, so one unreadable attachment
                     // does not stop the rest.
-                    if (apointment.Attachments.Count > 0)
+                    if (mapiCalendar.Attachments.Count > 0)
                     {
-                        foreach (MapiAttachment cAttachment in apointment.Attachments)
+                        foreach (MapiAttachment cAttachment in mapiCalendar.Attachments)
                         {
                             try
                             {
@@ -523,10 +518,10 @@ namespace AlviVik
                     }
                     // Start is assigned before End. If a check compares the two as they are set,
                     // this order avoids a transient end-before-start state.
-                    appointment.Start = apointment.StartDate;
-                    appointment.Subject = apointment.Subject;
-                    appointment.Location = apointment.Location;
-                    appointment.End = apointment.EndDate;
+                    appointment.Start = mapiCalendar.StartDate;
+                    appointment.Subject = mapiCalendar.Subject;
+                    appointment.Location = mapiCalendar.Location;
+                    appointment.End = mapiCalendar.EndDate;
                 }
                 catch { }
 
@@ -568,34 +563,34 @@ namespace AlviVik
         {
             try
             {
-                EmailMessage appointment = new EmailMessage(service);
+                EmailMessage stickyNote = new EmailMessage(service);
                 try
                 {
                     // The body is sent as plain text, so any formatting in the source body is not
                     // kept.
-                    appointment.Body = new MessageBody(BodyType.Text, message.Body);
-                    appointment.ItemClass = "IPM.StickyNote";
-                    appointment.Subject = message.Subject;
+                    stickyNote.Body = new MessageBody(BodyType.Text, message.Body);
+                    stickyNote.ItemClass = "IPM.StickyNote";
+                    stickyNote.Subject = message.Subject;
                 }
                 catch { }
 
 
                 try
                 {
-                    appointment.Save(folder);
+                    stickyNote.Save(folder);
                 }
                 catch (Exception Ex)
                 {
                     try
                     {
                         // When the second Update throws too, the reason the save failed is shown.
-                        appointment.Update(ConflictResolutionMode.AutoResolve);
+                        stickyNote.Update(ConflictResolutionMode.AutoResolve);
                     }
                     catch
                     {
                         try
                         {
-                            appointment.Update(ConflictResolutionMode.AutoResolve);
+                            stickyNote.Update(ConflictResolutionMode.AutoResolve);
                         }
                         catch
                         {
@@ -616,49 +611,48 @@ namespace AlviVik
         {
             try
             {
-                Task apponintment = new Task(service);
-                MapiTask cTask = new MapiTask();
+                Task task = new Task(service);
 
                 // This cast sits outside the inner try block, so an item that is not a task skips
                 // straight to the silent outer catch.
-                cTask = (MapiTask)message.ToMapiMessageItem();
+                MapiTask mapiTask = (MapiTask)message.ToMapiMessageItem();
 
                 try
                 {
-                    apponintment.Body = cTask.Body;
+                    task.Body = mapiTask.Body;
 
-                    if (cTask.Attachments.Count > 0)
+                    if (mapiTask.Attachments.Count > 0)
                     {
-                        foreach (MapiAttachment cAttachment in cTask.Attachments)
+                        foreach (MapiAttachment cAttachment in mapiTask.Attachments)
                         {
                             try
                             {
-                                apponintment.Attachments.AddFileAttachment(cAttachment.FileName, cAttachment.BinaryData);
+                                task.Attachments.AddFileAttachment(cAttachment.FileName, cAttachment.BinaryData);
                             }
                             catch { }
                         }
                     }
 
-                    apponintment.StartDate = cTask.StartDate;
-                    apponintment.Subject = cTask.Subject;
-                    apponintment.DueDate = cTask.DueDate;
+                    task.StartDate = mapiTask.StartDate;
+                    task.Subject = mapiTask.Subject;
+                    task.DueDate = mapiTask.DueDate;
                 }
                 catch { }
 
 
                 try
                 {
-                    apponintment.Save(folder);
+                    task.Save(folder);
                 }
                 catch (Exception Ex)
                 {
                     try
                     {
-                        apponintment.Update(ConflictResolutionMode.AutoResolve);
+                        task.Update(ConflictResolutionMode.AutoResolve);
                     }
                     catch
                     {
-                        apponintment.Update(ConflictResolutionMode.AutoResolve);
+                        task.Update(ConflictResolutionMode.AutoResolve);
                     }
 
                 }
@@ -675,49 +669,48 @@ namespace AlviVik
         {
             try
             {
-                Task apponintment = new Task(service);
-                MapiTask cTask = new MapiTask();
+                Task task = new Task(service);
 
-                cTask = (MapiTask)message.ToMapiMessageItem();
+                MapiTask mapiTask = (MapiTask)message.ToMapiMessageItem();
 
                 try
                 {
-                    apponintment.Body = cTask.Body;
+                    task.Body = mapiTask.Body;
 
-                    if (cTask.Attachments.Count > 0)
+                    if (mapiTask.Attachments.Count > 0)
                     {
-                        foreach (MapiAttachment cAttachment in cTask.Attachments)
+                        foreach (MapiAttachment cAttachment in mapiTask.Attachments)
                         {
                             try
                             {
-                                apponintment.Attachments.AddFileAttachment(cAttachment.FileName, cAttachment.BinaryData);
+                                task.Attachments.AddFileAttachment(cAttachment.FileName, cAttachment.BinaryData);
                             }
                             catch { }
                         }
                     }
 
-                    apponintment.StartDate = cTask.StartDate;
-                    apponintment.Subject = cTask.Subject;
-                    apponintment.DueDate = cTask.DueDate;
+                    task.StartDate = mapiTask.StartDate;
+                    task.Subject = mapiTask.Subject;
+                    task.DueDate = mapiTask.DueDate;
                 }
                 catch { }
 
 
                 try
                 {
-                    apponintment.Save(folder);
+                    task.Save(folder);
                 }
                 catch (Exception Ex)
                 {
                     try
                     {
-                        apponintment.Update(ConflictResolutionMode.AutoResolve);
+                        task.Update(ConflictResolutionMode.AutoResolve);
                     }
                     catch
                     {
                         try
                         {
-                            apponintment.Update(ConflictResolutionMode.AutoResolve);
+                            task.Update(ConflictResolutionMode.AutoResolve);
                         }
                         catch
                         {
