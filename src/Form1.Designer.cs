@@ -40,9 +40,9 @@ namespace AlviVik
             this.toolStrip1 = new System.Windows.Forms.ToolStrip();
             this.toolStripOpen = new System.Windows.Forms.ToolStripButton();
             this.toolStripExport = new System.Windows.Forms.ToolStripButton();
-            this.toolStripButton2 = new System.Windows.Forms.ToolStripButton();
-            this.toolStripButton1 = new System.Windows.Forms.ToolStripButton();
-            this.toolStripButton4 = new System.Windows.Forms.ToolStripButton();
+            this.toolStripOffice365 = new System.Windows.Forms.ToolStripButton();
+            this.toolStripLiveExchange = new System.Windows.Forms.ToolStripButton();
+            this.toolStripRegister = new System.Windows.Forms.ToolStripButton();
             this.toolStripBuyNow = new System.Windows.Forms.ToolStripButton();
             this.toolStripHelp = new System.Windows.Forms.ToolStripButton();
             this.toolStripExit = new System.Windows.Forms.ToolStripButton();
@@ -147,9 +147,9 @@ namespace AlviVik
             this.toolStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.toolStripOpen,
             this.toolStripExport,
-            this.toolStripButton2,
-            this.toolStripButton1,
-            this.toolStripButton4,
+            this.toolStripOffice365,
+            this.toolStripLiveExchange,
+            this.toolStripRegister,
             this.toolStripBuyNow,
             this.toolStripHelp,
             this.toolStripExit});
@@ -173,26 +173,26 @@ namespace AlviVik
             this.toolStripExport.Text = "Export";
             this.toolStripExport.Click += new System.EventHandler(this.toolStripExport_Click);
             // 
-            // toolStripButton2
+            // toolStripOffice365
             // 
-            this.toolStripButton2.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
-            this.toolStripButton2.Name = "toolStripButton2";
-            this.toolStripButton2.Text = "Office 365";
-            this.toolStripButton2.Click += new System.EventHandler(this.toolStripButton2_Click);
+            this.toolStripOffice365.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+            this.toolStripOffice365.Name = "toolStripOffice365";
+            this.toolStripOffice365.Text = "Office 365";
+            this.toolStripOffice365.Click += new System.EventHandler(this.toolStripOffice365_Click);
             // 
-            // toolStripButton1
+            // toolStripLiveExchange
             // 
-            this.toolStripButton1.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
-            this.toolStripButton1.Name = "toolStripButton1";
-            this.toolStripButton1.Text = "Live Exchange";
-            this.toolStripButton1.Click += new System.EventHandler(this.toolStripButton1_Click);
+            this.toolStripLiveExchange.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+            this.toolStripLiveExchange.Name = "toolStripLiveExchange";
+            this.toolStripLiveExchange.Text = "Live Exchange";
+            this.toolStripLiveExchange.Click += new System.EventHandler(this.toolStripLiveExchange_Click);
             // 
-            // toolStripButton4
+            // toolStripRegister
             // 
-            this.toolStripButton4.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
-            this.toolStripButton4.Name = "toolStripButton4";
-            this.toolStripButton4.Text = "Register";
-            this.toolStripButton4.Click += new System.EventHandler(this.toolStripButton4_Click);
+            this.toolStripRegister.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+            this.toolStripRegister.Name = "toolStripRegister";
+            this.toolStripRegister.Text = "Register";
+            this.toolStripRegister.Click += new System.EventHandler(this.toolStripRegister_Click);
             // 
             // toolStripBuyNow
             // 
@@ -487,9 +487,9 @@ namespace AlviVik
         private System.Windows.Forms.ToolStrip toolStrip1;
         private System.Windows.Forms.ToolStripButton toolStripOpen;
         private System.Windows.Forms.ToolStripButton toolStripExport;
-        private System.Windows.Forms.ToolStripButton toolStripButton2;
-        private System.Windows.Forms.ToolStripButton toolStripButton1;
-        private System.Windows.Forms.ToolStripButton toolStripButton4;
+        private System.Windows.Forms.ToolStripButton toolStripOffice365;
+        private System.Windows.Forms.ToolStripButton toolStripLiveExchange;
+        private System.Windows.Forms.ToolStripButton toolStripRegister;
         private System.Windows.Forms.ToolStripButton toolStripBuyNow;
         private System.Windows.Forms.ToolStripButton toolStripHelp;
         private System.Windows.Forms.ToolStripButton toolStripExit;

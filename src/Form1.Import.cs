@@ -67,37 +67,37 @@ namespace AlviVik
 
         private void aboutToolStripMenuItem_Click(System.Object sender, System.EventArgs e)
         {
-            AboutBox1 i = new AboutBox1();
-            i.StartPosition = FormStartPosition.CenterParent;
-            i.pd = this.pd;
-            i.lc = this.lc;
-            i.SoftwareAs = this.SoftwareAs;
-            i.FormClosed += delegate
+            AboutBox1 about = new AboutBox1();
+            about.StartPosition = FormStartPosition.CenterParent;
+            about.pd = this.pd;
+            about.lc = this.lc;
+            about.SoftwareAs = this.SoftwareAs;
+            about.FormClosed += delegate
             {
 
             };
-            i.ShowDialog();
+            about.ShowDialog();
         }
 
         private void toolStripHelp_Click(object sender, EventArgs e)
         {
-            AboutBox1 i = new AboutBox1();
-            i.StartPosition = FormStartPosition.CenterParent;
-            i.pd = this.pd;
-            i.lc = this.lc;
-            i.SoftwareAs = this.SoftwareAs;
-            i.FormClosed += delegate
+            AboutBox1 about = new AboutBox1();
+            about.StartPosition = FormStartPosition.CenterParent;
+            about.pd = this.pd;
+            about.lc = this.lc;
+            about.SoftwareAs = this.SoftwareAs;
+            about.FormClosed += delegate
             {
 
             };
-            i.ShowDialog();
+            about.ShowDialog();
         }
 
         /// <summary>
-        /// Opens the cloud export dialog. "365" picks the cloud target, and the service it returns
-        /// drives ImportIntoOffice365orLiveExchangeServerLoadData.
+        /// Opens the Office 365 import dialog. "365" picks the hosted target, and the service it
+        /// returns drives ImportIntoOffice365orLiveExchangeServerLoadData.
         /// </summary>
-        void toolStripButton2_Click(object sender, EventArgs e)
+        void toolStripOffice365_Click(object sender, EventArgs e)
         {
 
             if (this.treeView1.Nodes.Count == 0)
@@ -196,12 +196,12 @@ namespace AlviVik
                             if (ClsFolder.TreeNode.Checked)
                             {
                                 FolderInfo folderInfo = personalStorage.GetFolderById(ClsFolder.folderInfo.EntryId);
-                                string FolderNAME = folderInfo.RetrieveFullPath().ToString();
+                                string folderPath = folderInfo.RetrieveFullPath().ToString();
                                 // The store root name is stripped so that paths begin at the real
                                 // top-level folders. The second Replace handles the case where the
                                 // prefix appears twice.
-                                FolderNAME = FolderNAME.Replace("Top of Personal Folders\\", "");
-                                FolderNAME = FolderNAME.Replace("Top of Personal Folders\\", "");
+                                folderPath = folderPath.Replace("Top of Personal Folders\\", "");
+                                folderPath = folderPath.Replace("Top of Personal Folders\\", "");
                                 try
                                 {
                                     var messageInfoCollection = folderInfo.GetContents();
@@ -249,7 +249,7 @@ namespace AlviVik
                                                 // skipped. They are still counted for progress,
                                                 // because i is increased after this check.
                                                 if (message.MessageClass.ToLower().Contains("activity") == false)
-                                                    ImportOffice365Server(OFFICE365_SERVICE, FolderNAME, folderInfo.ContainerClass, message.MessageClass, message);
+                                                    ImportOffice365Server(OFFICE365_SERVICE, folderPath, folderInfo.ContainerClass, message.MessageClass, message);
 
 
 
@@ -348,8 +348,7 @@ namespace AlviVik
                 var folderFound = folders.Where(folder => folderName.Equals(folder.DisplayName, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
                 if (folderFound != null)
                 {
-                    var folder = folderFound as Folder;
-                    return folder;
+                    return folderFound;
                 }
                 else
                 {
@@ -359,7 +358,6 @@ namespace AlviVik
                     try
                     {
                         folder.Save(WellKnownFolderName.MsgFolderRoot);
-                        var folderid = folder.Id;
                         return folder;
                     }
                     catch (Exception ex)
@@ -388,8 +386,7 @@ namespace AlviVik
                 var folderFound = folders.Where(folder => folderName.Equals(folder.DisplayName, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
                 if (folderFound != null)
                 {
-                    var folder = folderFound as Folder;
-                    return folder;
+                    return folderFound;
                 }
                 else
                 {
@@ -399,7 +396,6 @@ namespace AlviVik
                     try
                     {
                         folder.Save(parentFolderId);
-                        var folderid = folder.Id;
                         return folder;
                     }
                     catch (Exception ex)
@@ -438,7 +434,6 @@ namespace AlviVik
                 if (i == 0)
                 {
                     string bErrorDesc = "";
-                    var folderLevel = folders[i];
                     curFolder = Form1.GetTopLevelFolder(folders[i], folderType, ref m_service, ref bErrorDesc);
                     ret = curFolder;
                 }
@@ -461,15 +456,6 @@ namespace AlviVik
         {
             try
             {
-                Folder FOLD = null;
-                try
-                {
-                    // An indexer lookup on a missing key may throw, depending on the type of
-                    // FolderHash, so any exception counts as "not cached".
-                    FOLD = (Folder)FolderHash[folderpath];
-                }
-                catch (Exception ex) { }
-
                 if (!FolderHash.ContainsKey(folderpath))
                 {
                     folder = CreateOffice365Folder(folderpath, folderType, ref service_local);
@@ -477,7 +463,7 @@ namespace AlviVik
                 }
                 else
                 {
-                    folder = FOLD;
+                    folder = (Folder)FolderHash[folderpath];
                 }
             }
             catch (Exception expn)
@@ -566,7 +552,7 @@ namespace AlviVik
                         // failed is shown.
                         em.Save(folder);
                     }
-                    catch (Exception E888)
+                    catch (Exception saveException)
                     {
                         try
                         {
@@ -581,7 +567,7 @@ namespace AlviVik
                         }
                         catch
                         {
-                            MessageBox.Show(E888.Message);
+                            MessageBox.Show(saveException.Message);
                         }
 
                     }
@@ -589,7 +575,7 @@ namespace AlviVik
                 }
 
             }
-            catch (Exception e222)
+            catch (Exception ex)
             {
 
             }

@@ -779,7 +779,7 @@ namespace AlviVik
             }
         }
 
-        private void toolStripButton1_Click(object sender, EventArgs e)
+        private void toolStripLiveExchange_Click(object sender, EventArgs e)
         {
             // Does nothing when no folder tree has been loaded, since there is nothing to export.
             if (treeView1.Nodes.Count == 0)
@@ -869,7 +869,7 @@ namespace AlviVik
             System.Diagnostics.Process.Start(pd.pd_helpurl);
         }
 
-        private void toolStripButton4_Click(object sender, EventArgs e)
+        private void toolStripRegister_Click(object sender, EventArgs e)
         {
             // Runs the registration check on demand from the toolbar.
             CheckRegistration();

@@ -9,13 +9,13 @@ namespace AlviVik.Tests
 {
     public class ImportTests
     {
-        static readonly (string Tool, Action<ExportToOffice365> Fill) Office365 = ("toolStripButton2", dialog =>
+        static readonly (string Tool, Action<ExportToOffice365> Fill) Office365 = ("toolStripOffice365", dialog =>
         {
             Ui.Find<TextBox>(dialog, "office365username").Text = "ann@contoso.com";
             Ui.Find<TextBox>(dialog, "txtoffice365password").Text = "secret";
         });
 
-        static readonly (string Tool, Action<ExportToOffice365> Fill) LiveExchange = ("toolStripButton1", dialog =>
+        static readonly (string Tool, Action<ExportToOffice365> Fill) LiveExchange = ("toolStripLiveExchange", dialog =>
         {
             Ui.Find<TextBox>(dialog, "txtDomainName").Text = "localhost";
             Ui.Find<ComboBox>(dialog, "cmbExchangeVersion").SelectedItem = "Exchange2013";
@@ -131,7 +131,7 @@ namespace AlviVik.Tests
                         Ui.Find<Button>(dialog, "button2").PerformClick();
                     }
                 });
-                Ui.Tool(form, "toolStripButton2").PerformClick();
+                Ui.Tool(form, "toolStripOffice365").PerformClick();
                 Ui.WaitForWorker();
             }
 
@@ -196,7 +196,7 @@ namespace AlviVik.Tests
                     Office365.Fill(dialog);
                     Ui.Find<Button>(dialog, "button1").PerformClick();
                 });
-                Ui.Tool(form, "toolStripButton2").PerformClick();
+                Ui.Tool(form, "toolStripOffice365").PerformClick();
                 Ui.WaitFor(() => tree.Enabled);
             }
 
@@ -226,7 +226,7 @@ namespace AlviVik.Tests
                     stayedOpen = dialog.Visible;
                     Ui.Find<Button>(dialog, "button2").PerformClick();
                 });
-                Ui.Tool(form, "toolStripButton2").PerformClick();
+                Ui.Tool(form, "toolStripOffice365").PerformClick();
 
                 Assert.True(stayedOpen);
                 Assert.True(masked);

@@ -228,7 +228,7 @@ namespace AlviVik.Tests
                 {
                     List<string> said = new List<string>();
                     Ui.AnswerMessage(said);
-                    Ui.Tool(form, "toolStripButton4").PerformClick();
+                    Ui.Tool(form, "toolStripRegister").PerformClick();
                     Assert.Contains("not registered", said.Single());
 
                     string licence = null;
