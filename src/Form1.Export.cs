@@ -55,11 +55,9 @@ namespace AlviVik {
             }
             try
             {
-                PersonalStorage storage;
-                // The same storage object is kept in both personalStorage1 and storage1. The
-                // finally block disposes it through storage1 even when an export branch throws.
-                this.personalStorage1 = storage = PersonalStorage.FromFile(OSTFilePath);
-                PersonalStorage storage1 = storage;
+                // The same storage object is kept in both personalStorage1 and storage. The
+                // finally block disposes it through storage even when an export branch throws.
+                PersonalStorage storage = this.personalStorage1 = PersonalStorage.FromFile(OSTFilePath);
                 try
                 {
                     // export_mode is compared case-sensitively, so "PST" would match none of the
@@ -171,7 +169,7 @@ namespace AlviVik {
                                                 try
                                                 {
                                                     // Messages are read from personalStorage1; this is
-                                                    // the same object as storage1, which the finally
+                                                    // the same object as storage, which the finally
                                                     // block later disposes.
                                                     MapiMessage message = this.personalStorage1.ExtractMessage(info);
                                                     this.currentFolder.AddMessage(message);
@@ -211,9 +209,6 @@ namespace AlviVik {
                                 catch
                                 {
                                 }
-                                // This continue is the last statement of the loop body, so
-                                // removing it changes nothing.
-                                continue;
                             }
                         }
                     }
@@ -221,13 +216,13 @@ namespace AlviVik {
                     {
                         // The msg, vcf and ics modes share one loop. Each message is saved once,
                         // in the format named by export_mode.
-                        foreach (clsFolderList folder2 in FolderList)
+                        foreach (clsFolderList folder in FolderList)
                         {
-                            if (folder2.TreeNode.Checked)
+                            if (folder.TreeNode.Checked)
                             {
                                 try
                                 {
-                                    FolderInfo folderInfo = this.personalStorage1.GetFolderById(folder2.folderInfo.EntryId);
+                                    FolderInfo folderInfo = this.personalStorage1.GetFolderById(folder.folderInfo.EntryId);
                                     // Each checked folder gets a directory named from its full
                                     // path after GetValidFileName. Two folders whose names map to
                                     // the same text share one directory.
@@ -265,7 +260,7 @@ namespace AlviVik {
                                         {
                                             int i = 0;
                                             int counter = messageInfoCollection.Count;
-                                            foreach (MessageInfo info2 in messageInfoCollection)
+                                            foreach (MessageInfo info in messageInfoCollection)
                                             {
                                                 if (abortProcess)
                                                 {
@@ -278,21 +273,18 @@ namespace AlviVik {
                                                 }
                                                 try
                                                 {
-                                                    MapiMessage message = this.personalStorage1.ExtractMessage(info2);
-                                                    string str2 = message.Subject;
+                                                    MapiMessage message = this.personalStorage1.ExtractMessage(info);
+                                                    string subject = message.Subject;
                                                     if (export_mode == "vcf")
                                                     {
                                                         try
                                                         {
-                                                            // The new MapiContact is thrown away; only the cast
-                                                            // result below is saved.
-                                                            MapiContact contact = new MapiContact();
                                                             // The cast throws for items that are not contacts.
                                                             // The inner catch swallows that, so non-contact
                                                             // items are dropped in vcf mode with nothing
                                                             // written.
-                                                            contact = (MapiContact)message.ToMapiMessageItem();
-                                                            contact.Save(this.GetMessageFilePath(path, str2, ".vcf"), Aspose.Email.Mapi.ContactSaveFormat.VCard);
+                                                            MapiContact contact = (MapiContact)message.ToMapiMessageItem();
+                                                            contact.Save(this.GetMessageFilePath(path, subject, ".vcf"), Aspose.Email.Mapi.ContactSaveFormat.VCard);
                                                         }
                                                         catch
                                                         {
@@ -302,12 +294,11 @@ namespace AlviVik {
                                                     {
                                                         try
                                                         {
-                                                            MapiCalendar calendar = new MapiCalendar();
                                                             // Same as the contact case: items that are not
                                                             // calendar items fail the cast and are skipped
                                                             // silently in ics mode.
-                                                            calendar = (MapiCalendar)message.ToMapiMessageItem();
-                                                            calendar.Save(this.GetMessageFilePath(path, str2, ".ics"), Aspose.Email.Calendar.AppointmentSaveFormat.Ics);
+                                                            MapiCalendar calendar = (MapiCalendar)message.ToMapiMessageItem();
+                                                            calendar.Save(this.GetMessageFilePath(path, subject, ".ics"), Aspose.Email.Calendar.AppointmentSaveFormat.Ics);
                                                         }
                                                         catch
                                                         {
@@ -320,7 +311,7 @@ namespace AlviVik {
                                                             // msg mode saves every item class, contacts and
                                                             // appointments included, unlike the eml, mbox, emlx
                                                             // and html modes.
-                                                            message.Save(this.GetMessageFilePath(path, str2, ".msg"));
+                                                            message.Save(this.GetMessageFilePath(path, subject, ".msg"));
                                                         }
                                                         catch
                                                         {
@@ -361,21 +352,20 @@ namespace AlviVik {
                                 catch
                                 {
                                 }
-                                continue;
                             }
                         }
                     }
                     else if (export_mode == "eml")
                     {
-                        foreach (clsFolderList folder3 in FolderList)
+                        foreach (clsFolderList folder in FolderList)
                         {
-                            if (folder3.TreeNode.Checked)
+                            if (folder.TreeNode.Checked)
                             {
                                 try
                                 {
-                                    FolderInfo folderInfo = this.personalStorage1.GetFolderById(folder3.folderInfo.EntryId);
-                                    string str3 = destinationPath + @"\" + this.GetValidFileName(folderInfo.RetrieveFullPath().ToString());
-                                    Directory.CreateDirectory(str3);
+                                    FolderInfo folderInfo = this.personalStorage1.GetFolderById(folder.folderInfo.EntryId);
+                                    string folderPath = destinationPath + @"\" + this.GetValidFileName(folderInfo.RetrieveFullPath().ToString());
+                                    Directory.CreateDirectory(folderPath);
                                     try
                                     {
                                         if (this.treeView1.InvokeRequired)
@@ -405,7 +395,7 @@ namespace AlviVik {
                                         {
                                             int i = 0;
                                             int counter = messageInfoCollection.Count;
-                                            foreach (MessageInfo info3 in messageInfoCollection)
+                                            foreach (MessageInfo info in messageInfoCollection)
                                             {
                                                 if (abortProcess)
                                                 {
@@ -418,14 +408,14 @@ namespace AlviVik {
                                                 }
                                                 try
                                                 {
-                                                    MapiMessage message = this.personalStorage1.ExtractMessage(info3);
+                                                    MapiMessage message = this.personalStorage1.ExtractMessage(info);
                                                     // MessageClass is tested by substring, lower-cased.
                                                     // Contacts, tasks, sticky notes, appointments and
                                                     // journal-style activity items are skipped but still
                                                     // count toward i and the trial limit.
                                                     if (!message.MessageClass.ToLower().Contains("contact") && !message.MessageClass.ToLower().Contains("task") && !message.MessageClass.ToLower().Contains("stickynote") && !message.MessageClass.ToLower().Contains("appointment") && !message.MessageClass.ToLower().Contains("activity"))
                                                     {
-                                                        message.Save(this.GetMessageFilePath(str3, message.Subject, ".eml"), Aspose.Email.SaveOptions.DefaultEml);
+                                                        message.Save(this.GetMessageFilePath(folderPath, message.Subject, ".eml"), Aspose.Email.SaveOptions.DefaultEml);
                                                     }
                                                     if (this.treeView1.InvokeRequired)
                                                     {
@@ -459,7 +449,6 @@ namespace AlviVik {
                                 catch
                                 {
                                 }
-                                continue;
                             }
                         }
                     }
@@ -469,34 +458,34 @@ namespace AlviVik {
                         // the container-class filter. The finally above does not close it, so it
                         // is closed only on the path through writer.Close() below.
                         StreamWriter writer = null;
-                        foreach (clsFolderList folder4 in FolderList)
+                        foreach (clsFolderList folder in FolderList)
                         {
-                            if (folder4.TreeNode.Checked)
+                            if (folder.TreeNode.Checked)
                             {
                                 try
                                 {
-                                    FolderInfo folderInfo = this.personalStorage1.GetFolderById(folder4.folderInfo.EntryId);
+                                    FolderInfo folderInfo = this.personalStorage1.GetFolderById(folder.folderInfo.EntryId);
                                     // Forward slashes in the folder path are turned into spaces in
                                     // addition to what GetValidFileName does.
-                                    string path2 = destinationPath + @"\" + this.GetValidFileName(folderInfo.RetrieveFullPath().ToString()).Replace("/", " ");
+                                    string folderPath = destinationPath + @"\" + this.GetValidFileName(folderInfo.RetrieveFullPath().ToString()).Replace("/", " ");
                                     // The directory is created even for contact, task, note,
                                     // calendar and journal folders, so those folders leave an
                                     // empty directory in mbox mode.
-                                    Directory.CreateDirectory(path2);
+                                    Directory.CreateDirectory(folderPath);
                                     // Whole folders are skipped here by ContainerClass. The
                                     // per-message MessageClass filter below still applies inside
                                     // the folders that pass.
                                     if (!folderInfo.ContainerClass.ToLower().Contains("contact") && !folderInfo.ContainerClass.ToLower().Contains("task") && !folderInfo.ContainerClass.ToLower().Contains("stickynote") && !folderInfo.ContainerClass.ToLower().Contains("appointment") && !folderInfo.ContainerClass.ToLower().Contains("activity"))
                                     {
-                                        string str5 = folderInfo.DisplayName.Replace(":", " ").Replace(@"\", " ").Replace("?", " ").Replace("/", " ");
+                                        string folderName = folderInfo.DisplayName.Replace(":", " ").Replace(@"\", " ").Replace("?", " ").Replace("/", " ");
                                         // The mbox file is named after the folder's DisplayName,
                                         // not its full path, and lands inside that folder's own
                                         // directory.
-                                        string str6 = path2 + @"\" + str5 + ".mbox";
+                                        string mboxPath = folderPath + @"\" + folderName + ".mbox";
                                         // new StreamWriter truncates any existing file of the same
                                         // name, so exporting again replaces the earlier mbox
                                         // rather than appending.
-                                        writer = new StreamWriter(str6);
+                                        writer = new StreamWriter(mboxPath);
                                         try
                                         {
                                             if (this.treeView1.InvokeRequired)
@@ -526,7 +515,7 @@ namespace AlviVik {
                                             {
                                                 int i = 0;
                                                 int counter = messageInfoCollection.Count;
-                                                foreach (MessageInfo info4 in messageInfoCollection)
+                                                foreach (MessageInfo info in messageInfoCollection)
                                                 {
                                                     if (abortProcess)
                                                     {
@@ -539,10 +528,10 @@ namespace AlviVik {
                                                     }
                                                     try
                                                     {
-                                                        MapiMessage message = this.personalStorage1.ExtractMessage(info4);
+                                                        MapiMessage message = this.personalStorage1.ExtractMessage(info);
                                                         if (!message.MessageClass.ToLower().Contains("contact") && !message.MessageClass.ToLower().Contains("task") && !message.MessageClass.ToLower().Contains("stickynote") && !message.MessageClass.ToLower().Contains("appointment") && !message.MessageClass.ToLower().Contains("activity"))
                                                         {
-                                                            string fileName = this.GetMessageFilePath(path2, message.Subject, ".eml");
+                                                            string fileName = this.GetMessageFilePath(folderPath, message.Subject, ".eml");
                                                             // Each message is first saved as a separate .eml
                                                             // file, then copied into the mbox and deleted. If
                                                             // the read or write fails, the .eml is left behind.
@@ -559,20 +548,19 @@ namespace AlviVik {
                                                                     // line. A line that begins with "From " (after any
                                                                     // '>') gets one more '>', so readers do not split
                                                                     // the message there.
-                                                                    string str10 = "From - ";
-                                                                    string path = fileName;
-                                                                    StreamReader reader = new StreamReader(path);
-                                                                    string str12 = reader.ReadToEnd();
+                                                                    string separator = "From - ";
+                                                                    StreamReader reader = new StreamReader(fileName);
+                                                                    string emlText = reader.ReadToEnd();
                                                                     reader.Close();
-                                                                    str12 = Regex.Replace(str12, "^(>*From )", ">$1", RegexOptions.Multiline);
-                                                                    writer.Write(str10);
+                                                                    emlText = Regex.Replace(emlText, "^(>*From )", ">$1", RegexOptions.Multiline);
+                                                                    writer.Write(separator);
                                                                     writer.Write("\r\n");
-                                                                    writer.Write(str12);
+                                                                    writer.Write(emlText);
                                                                     writer.Write("\r\n");
                                                                     // The temporary .eml is deleted only after its text
                                                                     // has been written to the mbox, so a failed write
                                                                     // keeps the file.
-                                                                    File.Delete(path);
+                                                                    File.Delete(fileName);
                                                                 }
                                                             }
                                                             catch
@@ -616,21 +604,20 @@ namespace AlviVik {
                                 catch
                                 {
                                 }
-                                continue;
                             }
                         }
                     }
                     else if (export_mode == "emlx")
                     {
-                        foreach (clsFolderList folder5 in FolderList)
+                        foreach (clsFolderList folder in FolderList)
                         {
-                            if (folder5.TreeNode.Checked)
+                            if (folder.TreeNode.Checked)
                             {
                                 try
                                 {
-                                    FolderInfo folderInfo = this.personalStorage1.GetFolderById(folder5.folderInfo.EntryId);
-                                    string str13 = destinationPath + @"\" + this.GetValidFileName(folderInfo.RetrieveFullPath().ToString());
-                                    Directory.CreateDirectory(str13);
+                                    FolderInfo folderInfo = this.personalStorage1.GetFolderById(folder.folderInfo.EntryId);
+                                    string folderPath = destinationPath + @"\" + this.GetValidFileName(folderInfo.RetrieveFullPath().ToString());
+                                    Directory.CreateDirectory(folderPath);
                                     try
                                     {
                                         if (this.treeView1.InvokeRequired)
@@ -660,7 +647,7 @@ namespace AlviVik {
                                         {
                                             int i = 0;
                                             int counter = messageInfoCollection.Count;
-                                            foreach (MessageInfo info5 in messageInfoCollection)
+                                            foreach (MessageInfo info in messageInfoCollection)
                                             {
                                                 if (abortProcess)
                                                 {
@@ -673,10 +660,10 @@ namespace AlviVik {
                                                 }
                                                 try
                                                 {
-                                                    MapiMessage message = this.personalStorage1.ExtractMessage(info5);
+                                                    MapiMessage message = this.personalStorage1.ExtractMessage(info);
                                                     if (!message.MessageClass.ToLower().Contains("contact") && !message.MessageClass.ToLower().Contains("task") && !message.MessageClass.ToLower().Contains("stickynote") && !message.MessageClass.ToLower().Contains("appointment") && !message.MessageClass.ToLower().Contains("activity"))
                                                     {
-                                                        message.Save(this.GetMessageFilePath(str13, message.Subject, ".emlx"), Aspose.Email.SaveOptions.CreateSaveOptions(Aspose.Email.MailMessageSaveType.EmlxFormat));
+                                                        message.Save(this.GetMessageFilePath(folderPath, message.Subject, ".emlx"), Aspose.Email.SaveOptions.CreateSaveOptions(Aspose.Email.MailMessageSaveType.EmlxFormat));
                                                     }
                                                     if (this.treeView1.InvokeRequired)
                                                     {
@@ -710,21 +697,20 @@ namespace AlviVik {
                                 catch
                                 {
                                 }
-                                continue;
                             }
                         }
                     }
                     else if (export_mode == "html")
                     {
-                        foreach (clsFolderList current in FolderList)
+                        foreach (clsFolderList folder in FolderList)
                         {
-                            if (current.TreeNode.Checked)
+                            if (folder.TreeNode.Checked)
                             {
                                 try
                                 {
-                                    FolderInfo folderInfo = this.personalStorage1.GetFolderById(current.folderInfo.EntryId);
-                                    string str15 = destinationPath + @"\" + this.GetValidFileName(folderInfo.RetrieveFullPath().ToString());
-                                    Directory.CreateDirectory(str15);
+                                    FolderInfo folderInfo = this.personalStorage1.GetFolderById(folder.folderInfo.EntryId);
+                                    string folderPath = destinationPath + @"\" + this.GetValidFileName(folderInfo.RetrieveFullPath().ToString());
+                                    Directory.CreateDirectory(folderPath);
                                     try
                                     {
                                         if (this.treeView1.InvokeRequired)
@@ -754,7 +740,7 @@ namespace AlviVik {
                                         {
                                             int i = 0;
                                             int counter = messageInfoCollection.Count;
-                                            foreach (MessageInfo info6 in messageInfoCollection)
+                                            foreach (MessageInfo info in messageInfoCollection)
                                             {
                                                 if (abortProcess)
                                                 {
@@ -767,12 +753,12 @@ namespace AlviVik {
                                                 }
                                                 try
                                                 {
-                                                    MapiMessage message = this.personalStorage1.ExtractMessage(info6);
+                                                    MapiMessage message = this.personalStorage1.ExtractMessage(info);
                                                     if (!message.MessageClass.ToLower().Contains("contact") && !message.MessageClass.ToLower().Contains("task") && !message.MessageClass.ToLower().Contains("stickynote") && !message.MessageClass.ToLower().Contains("appointment") && !message.MessageClass.ToLower().Contains("activity"))
                                                     {
                                                         // html mode gets the same item-class filter as eml,
                                                         // so only mail-type messages are written.
-                                                        message.Save(this.GetMessageFilePath(str15, message.Subject, ".html"), Aspose.Email.SaveOptions.DefaultHtml);
+                                                        message.Save(this.GetMessageFilePath(folderPath, message.Subject, ".html"), Aspose.Email.SaveOptions.DefaultHtml);
                                                     }
                                                     if (this.treeView1.InvokeRequired)
                                                     {
@@ -813,11 +799,11 @@ namespace AlviVik {
                 finally
                 {
                     // The source storage is disposed here whatever happens inside the branches.
-                    // The storage1 local is what allows this, because personalStorage1 can be
+                    // The storage local is what allows this, because personalStorage1 can be
                     // reassigned elsewhere.
-                    if (storage1 != null)
+                    if (storage != null)
                     {
-                        storage1.Dispose();
+                        storage.Dispose();
                     }
                 }
                 // The PST target is released only after the source storage is disposed, and only
@@ -846,12 +832,9 @@ namespace AlviVik {
             }
             // The completion notice is written as a UTF-8 HTML file so the web browser control can
             // load it from disk.
-            using (StreamWriter writer2 = new StreamWriter(tempbodysavepath, false, Encoding.UTF8))
+            using (StreamWriter writer = new StreamWriter(tempbodysavepath, false, Encoding.UTF8))
             {
-                writer2.Write("<h1><center>Saving Process has been completed</center></h1>");
-                // This Close() is redundant, since the using block disposes the writer in any
-                // case.
-                writer2.Close();
+                writer.Write("<h1><center>Saving Process has been completed</center></h1>");
             }
             if (this.treeView1.InvokeRequired)
             {
