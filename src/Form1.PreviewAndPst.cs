@@ -25,21 +25,19 @@ namespace AlviVik
     {
         private void OSTPSTMailView(ExMailHeaderClass tempobj)
         {
-            string tempNo = "";
             if (tempobj != null)
             {
-                tempNo = tempobj.szNo.ToString();
                 try
                 {
-                    int mailid = int.Parse(tempNo);
+                    int mailid = int.Parse(tempobj.szNo);
                     MapiMessage message = null;
                     if (currentFolderInfo.MessageList == null)
                     {
-                        message = (MapiMessage)tempMessageList[mailid];
+                        message = tempMessageList[mailid];
                     }
                     else
                     {
-                        message = (MapiMessage)currentFolderInfo.MessageList[mailid];
+                        message = currentFolderInfo.MessageList[mailid];
                     }
                     if (message != null)
                     {
@@ -106,8 +104,7 @@ namespace AlviVik
                         if (message.MessageClass.ToLower().Contains("contact"))
                         {
                             String tempContent = "";
-                            MapiContact tempcontact = new MapiContact();
-                            tempcontact = (MapiContact)message.ToMapiMessageItem();
+                            MapiContact tempcontact = (MapiContact)message.ToMapiMessageItem();
                             var tempDisplayname = tempcontact.NameInfo.DisplayName;
                             if (!string.IsNullOrEmpty(tempDisplayname))
                                 tempContent = tempContent + "<b>DisplayName : </b>" + tempDisplayname + "<br>";
@@ -299,54 +296,51 @@ namespace AlviVik
                             if (!string.IsNullOrEmpty(tempNickname))
                                 tempContent = tempContent + "<b>Nickname : </b>" + tempNickname + "<br>";
 
-                            String tempPath3 = tempPath + "left.html";
-                            if (File.Exists(tempPath3))
+                            String leftPath = tempPath + "left.html";
+                            if (File.Exists(leftPath))
                             {
-                                File.Delete(tempPath3);
+                                File.Delete(leftPath);
                             }
-                            using (StreamWriter sw = new StreamWriter(tempPath3, false, Encoding.UTF8))
+                            using (StreamWriter sw = new StreamWriter(leftPath, false, Encoding.UTF8))
                             {
                                 sw.Write(tempContent);
                                 sw.Close();
                             }
-                            string tempPath4 = "";
-                            String tempContent2 = @"<frameset cols=""50%,*"">";
-                            tempContent2 = tempContent2 + @"<frame src=""" + tempPath3 + @""">";
-                            tempContent2 = tempContent2 + @"<frame src=""" + body + @""">";
-                            tempContent2 += @"</frameset>";
+                            string mainPath = "";
+                            String frameset = @"<frameset cols=""50%,*"">";
+                            frameset = frameset + @"<frame src=""" + leftPath + @""">";
+                            frameset = frameset + @"<frame src=""" + body + @""">";
+                            frameset += @"</frameset>";
                             try
                             {
-                                tempPath4 = tempPath + "main.html";
-                                if (File.Exists(tempPath4))
+                                mainPath = tempPath + "main.html";
+                                if (File.Exists(mainPath))
                                 {
-                                    File.Delete(tempPath4);
+                                    File.Delete(mainPath);
                                 }
 
-                                using (StreamWriter sw = new StreamWriter(tempPath4, false, Encoding.UTF8))
+                                using (StreamWriter sw = new StreamWriter(mainPath, false, Encoding.UTF8))
                                 {
-                                    sw.Write(tempContent2);
+                                    sw.Write(frameset);
                                     sw.Close();
                                 }
 
                             }
                             catch
                             { }
-                            if (tempPath4 != "" && File.Exists(tempPath4))
+                            if (mainPath != "" && File.Exists(mainPath))
                             {
-                                webBrowser1.Url = new System.Uri(tempPath4);
+                                webBrowser1.Url = new System.Uri(mainPath);
                             }
                         }
                         else if (message.MessageClass.ToLower().Contains("appointment"))
                         {
                             string tempStr = "";
-                            MapiCalendar calendar = new MapiCalendar();
-                            calendar = (MapiCalendar)message.ToMapiMessageItem();
-                            DateTime startDate = calendar.StartDate;
+                            MapiCalendar calendar = (MapiCalendar)message.ToMapiMessageItem();
                             var tempStartDate = calendar.StartDate.ToString();
                             if (!string.IsNullOrEmpty(tempStartDate))
                                 tempStr = tempStr + "<b>StartDate : </b>" + tempStartDate + "<br>";
 
-                            DateTime endDate = calendar.EndDate;
                             var tempEndDate = calendar.EndDate.ToString();
                             if (!string.IsNullOrEmpty(tempEndDate))
                                 tempStr = tempStr + "<b>EndDate : </b>" + tempEndDate + "<br>";
@@ -363,99 +357,96 @@ namespace AlviVik
                                     tempStr = tempStr + "<b>Subject : </b>" + tempSubject + "<br>";
                             }
 
-                            String tempPath3 = tempPath + "left.html";
-                            if (File.Exists(tempPath3))
+                            String leftPath = tempPath + "left.html";
+                            if (File.Exists(leftPath))
                             {
-                                File.Delete(tempPath3);
+                                File.Delete(leftPath);
                             }
-                            using (StreamWriter sw = new StreamWriter(tempPath3, false, Encoding.UTF8))
+                            using (StreamWriter sw = new StreamWriter(leftPath, false, Encoding.UTF8))
                             {
                                 sw.Write(tempStr);
                                 sw.Close();
                             }
-                            string tempPath4 = "";
-                            String tempContent2 = @"<frameset cols=""50%,*"">";
-                            tempContent2 = tempContent2 + @"<frame src=""" + tempPath3 + @""">";
-                            tempContent2 = tempContent2 + @"<frame src=""" + body + @""">";
-                            tempContent2 += @"</frameset>";
+                            string mainPath = "";
+                            String frameset = @"<frameset cols=""50%,*"">";
+                            frameset = frameset + @"<frame src=""" + leftPath + @""">";
+                            frameset = frameset + @"<frame src=""" + body + @""">";
+                            frameset += @"</frameset>";
                             try
                             {
-                                tempPath4 = tempPath + "main.html";
-                                if (File.Exists(tempPath4))
+                                mainPath = tempPath + "main.html";
+                                if (File.Exists(mainPath))
                                 {
-                                    File.Delete(tempPath4);
+                                    File.Delete(mainPath);
                                 }
 
-                                using (StreamWriter sw = new StreamWriter(tempPath4, false, Encoding.UTF8))
+                                using (StreamWriter sw = new StreamWriter(mainPath, false, Encoding.UTF8))
                                 {
-                                    sw.Write(tempContent2);
+                                    sw.Write(frameset);
                                     sw.Close();
                                 }
 
                             }
                             catch
                             { }
-                            if (tempPath4 != "" && File.Exists(tempPath4))
+                            if (mainPath != "" && File.Exists(mainPath))
                             {
-                                webBrowser1.Url = new System.Uri(tempPath4);
+                                webBrowser1.Url = new System.Uri(mainPath);
                             }
 
                         }
                         else if (message.MessageClass.ToLower().Contains("task"))
                         {
                             string tempStr = "";
-                            MapiTask calendar = new MapiTask();
-                            calendar = (MapiTask)message.ToMapiMessageItem();
-                            DateTime startDate = calendar.StartDate;
-                            var tempStartDate = calendar.StartDate.ToString();
+                            MapiTask task = (MapiTask)message.ToMapiMessageItem();
+                            var tempStartDate = task.StartDate.ToString();
                             if (!string.IsNullOrEmpty(tempStartDate))
                                 tempStr = tempStr + "<b>StartDate : </b>" + tempStartDate + "<br>";
-                            DateTime endDate = calendar.DueDate;
-                            var tempEndDate = calendar.DueDate.ToString();
-                            if (!string.IsNullOrEmpty(tempEndDate))
-                                tempStr = tempStr + "<b>DueDate : </b>" + tempEndDate + "<br>";
-                            if (calendar.Subject != null)
+                            var tempDueDate = task.DueDate.ToString();
+                            if (!string.IsNullOrEmpty(tempDueDate))
+                                tempStr = tempStr + "<b>DueDate : </b>" + tempDueDate + "<br>";
+                            if (task.Subject != null)
                             {
-                                var tempSubject = calendar.Subject;
+                                var tempSubject = task.Subject;
                                 if (!string.IsNullOrEmpty(tempSubject))
                                     tempStr = tempStr + "<b>Subject : </b>" + tempSubject + "<br>";
                             }
 
-                            String tempPath3 = tempPath + "left.html";
-                            if (File.Exists(tempPath3))
+                            String leftPath = tempPath + "left.html";
+                            if (File.Exists(leftPath))
                             {
-                                File.Delete(tempPath3);
+                                File.Delete(leftPath);
                             }
-                            using (StreamWriter sw = new StreamWriter(tempPath3, false, Encoding.UTF8))
+                            using (StreamWriter sw = new StreamWriter(leftPath, false, Encoding.UTF8))
                             {
                                 sw.Write(tempStr);
                                 sw.Close();
                             }
-                            string tempPath4 = "";
-                            String tempContent2 = @"<frameset cols=""50%,*"">";
-                            tempContent2 = tempContent2 + @"<frame src=""" + tempPath3 + @""">";
-                            tempContent2 = tempContent2 + @"<frame src=""" + body + @""">";
-                            tempContent2 += @"</frameset>";
+                            string mainPath = "";
+                            String frameset = @"<frameset cols=""50%,*"">";
+                            frameset = frameset + @"<frame src=""" + leftPath + @""">";
+                            frameset = frameset + @"<frame src=""" + body + @""">";
+                            frameset += @"</frameset>";
                             try
                             {
-                                tempPath4 = tempPath + "main.html";
-                                if (File.Exists(tempPath4))
+                                mainPath = tempPath + "main.html";
+                                if (File.Exists(mainPath))
                                 {
-                                    File.Delete(tempPath4);
+                                    File.Delete(mainPath);
                                 }
 
-                                using (StreamWriter sw = new StreamWriter(tempPath4, false, Encoding.UTF8))
+                                using (StreamWriter sw = new StreamWriter(mainPath, false, Encoding.UTF8))
                                 {
-                                    sw.Write(tempContent2);
+                                    sw.Write(frameset);
                                     sw.Close();
                                 }
 
                             }
                             catch
                             { }
-                            if (tempPath4 != "" && File.Exists(tempPath4))
+                            if (mainPath != "" && File.Exists(mainPath))
                             {
-                                webBrowser1.Url = new System.Uri(tempPath4);
+                                webBrowser1.Url = new System.Uri(mainPath);
                             }
 
 
@@ -543,9 +534,7 @@ namespace AlviVik
             String PSTPath = destinationPath + "\\" + DestinationStoreName + ".pst";
             if (File.Exists(PSTPath))
             {
-                String DT;
-                DateTime GetTime = DateTime.Now;
-                DT = GetTime.ToString();
+                String DT = DateTime.Now.ToString();
                 DT = DT.Replace(":", "");
                 DT = DT.Replace("\\", "");
                 DT = DT.Replace("/", "");
@@ -586,16 +575,16 @@ namespace AlviVik
                     try
                     {
                         IEnumerable<FolderInfo> subFolders = folderInfo.EnumerateFolders();
-                        bool ISCreated = false;
+                        bool exists = false;
                         foreach (FolderInfo folder in subFolders)
                         {
                             if (folder.DisplayName == name)
                             {
-                                ISCreated = true;
+                                exists = true;
                                 folderInfo = folder;
                             }
                         }
-                        if (!ISCreated)
+                        if (!exists)
                         {
                             // Each folder made here starts from the type given for the path, not
                             // from the one its parent was made with.
@@ -662,15 +651,15 @@ namespace AlviVik
                         try
                         {
                             IEnumerable<FolderInfo> subFolders = folderInfo.EnumerateFolders();
-                            bool ISCreated = false;
+                            bool exists = false;
                             foreach (FolderInfo folder in subFolders)
                             {
                                 if (folder.DisplayName == name)
                                 {
-                                    ISCreated = true;
+                                    exists = true;
                                     folderInfo = folder;
                                 }
-                            } if (!ISCreated)
+                            } if (!exists)
                             {
 
                                 folderInfo = folderInfo.AddSubFolder(name);
