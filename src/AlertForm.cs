@@ -11,7 +11,7 @@ namespace AlviVik
         private Label labelMessage;
         private Label labelPercent;
         private Label labelStatus;
-        private Label labelTrail;
+        private Label labelTrial;
         private ProgressBar progressBar1;
         private Button buttonCancel;
 
@@ -60,10 +60,10 @@ namespace AlviVik
             }
         }
 
-        public string trailMessage1
+        public string trialMessage
         {
-            get { return labelTrail.Text; }
-            set { labelTrail.Text = value; }
+            get { return labelTrial.Text; }
+            set { labelTrial.Text = value; }
         }
 
         #endregion
@@ -99,7 +99,7 @@ namespace AlviVik
             this.labelMessage = new System.Windows.Forms.Label();
             this.labelPercent = new System.Windows.Forms.Label();
             this.labelStatus = new System.Windows.Forms.Label();
-            this.labelTrail = new System.Windows.Forms.Label();
+            this.labelTrial = new System.Windows.Forms.Label();
             this.progressBar1 = new System.Windows.Forms.ProgressBar();
             this.buttonCancel = new System.Windows.Forms.Button();
             this.SuspendLayout();
@@ -139,14 +139,14 @@ namespace AlviVik
             this.labelStatus.TabIndex = 3;
             this.labelStatus.Text = "";
             // 
-            // labelTrail
+            // labelTrial
             // 
-            this.labelTrail.ForeColor = System.Drawing.Color.DarkRed;
-            this.labelTrail.Location = new System.Drawing.Point(12, 94);
-            this.labelTrail.Name = "labelTrail";
-            this.labelTrail.Size = new System.Drawing.Size(320, 30);
-            this.labelTrail.TabIndex = 4;
-            this.labelTrail.Text = "";
+            this.labelTrial.ForeColor = System.Drawing.Color.DarkRed;
+            this.labelTrial.Location = new System.Drawing.Point(12, 94);
+            this.labelTrial.Name = "labelTrial";
+            this.labelTrial.Size = new System.Drawing.Size(320, 30);
+            this.labelTrial.TabIndex = 4;
+            this.labelTrial.Text = "";
             // 
             // buttonCancel
             // 
@@ -169,7 +169,7 @@ namespace AlviVik
             this.Controls.Add(this.labelPercent);
             this.Controls.Add(this.progressBar1);
             this.Controls.Add(this.labelStatus);
-            this.Controls.Add(this.labelTrail);
+            this.Controls.Add(this.labelTrial);
             this.Controls.Add(this.buttonCancel);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.Name = "AlertForm";

@@ -71,7 +71,7 @@ namespace AlviVik
             this.label4 = new System.Windows.Forms.Label();
             this.textBoxszTo = new System.Windows.Forms.TextBox();
             this.label5 = new System.Windows.Forms.Label();
-            this.label6 = new System.Windows.Forms.Label();
+            this.labelCc = new System.Windows.Forms.Label();
             this.menuStrip1.SuspendLayout();
             this.toolStrip1.SuspendLayout();
             this.statusStrip1.SuspendLayout();
@@ -342,7 +342,7 @@ namespace AlviVik
             this.panelHeader.Controls.Add(this.label4);
             this.panelHeader.Controls.Add(this.textBoxszTo);
             this.panelHeader.Controls.Add(this.label5);
-            this.panelHeader.Controls.Add(this.label6);
+            this.panelHeader.Controls.Add(this.labelCc);
             this.panelHeader.Dock = System.Windows.Forms.DockStyle.Top;
             this.panelHeader.Location = new System.Drawing.Point(0, 0);
             this.panelHeader.Name = "panelHeader";
@@ -416,13 +416,13 @@ namespace AlviVik
             this.label5.Name = "label5";
             this.label5.Text = "Cc :";
             // 
-            // label6
+            // labelCc
             // 
-            this.label6.AutoEllipsis = true;
-            this.label6.Location = new System.Drawing.Point(70, 74);
-            this.label6.Name = "label6";
-            this.label6.Size = new System.Drawing.Size(735, 30);
-            this.label6.Text = "";
+            this.labelCc.AutoEllipsis = true;
+            this.labelCc.Location = new System.Drawing.Point(70, 74);
+            this.labelCc.Name = "labelCc";
+            this.labelCc.Size = new System.Drawing.Size(735, 30);
+            this.labelCc.Text = "";
             // 
             // listView1
             // 
@@ -518,6 +518,6 @@ namespace AlviVik
         private System.Windows.Forms.Label label4;
         private System.Windows.Forms.TextBox textBoxszTo;
         private System.Windows.Forms.Label label5;
-        private System.Windows.Forms.Label label6;
+        private System.Windows.Forms.Label labelCc;
     }
 }

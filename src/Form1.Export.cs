@@ -37,9 +37,9 @@ namespace AlviVik {
                     // further down applies to any value other than "Full", so the notice and the
                     // limit can disagree for a third value.
                     if (SoftwareAs == "Demo") {
-                        this.alert.trailMessage1 = "This is trail version of software, trail version export the only 30 emails from each folders";
+                        this.alert.trialMessage = "This is trail version of software, trail version export the only 30 emails from each folders";
                     } else {
-                        this.alert.trailMessage1 = "";
+                        this.alert.trialMessage = "";
                     }
                     this.treeView1.Enabled = false;
                 }));
@@ -47,9 +47,9 @@ namespace AlviVik {
             else
             {
                 if (SoftwareAs == "Demo") {
-                    this.alert.trailMessage1 = "This is trail version of software, trail version export the only 30 emails from each folders";
+                    this.alert.trialMessage = "This is trail version of software, trail version export the only 30 emails from each folders";
                 } else {
-                    this.alert.trailMessage1 = "";
+                    this.alert.trialMessage = "";
                 }
                 this.treeView1.Enabled = false;
             }

@@ -205,9 +205,9 @@ namespace AlviVik
                                 try
                                 {
                                     var messageInfoCollection = folderInfo.GetContents();
-                                    if (label6.InvokeRequired)
+                                    if (labelCc.InvokeRequired)
                                     {
-                                        this.label6.Invoke((MethodInvoker)delegate()
+                                        this.labelCc.Invoke((MethodInvoker)delegate()
                                         {
                                             alert.ProgressStyle = ProgressBarStyle.Blocks;
                                             // The maximum is set one above the message count, so
@@ -254,9 +254,9 @@ namespace AlviVik
 
 
                                                 i++;
-                                                if (label6.InvokeRequired)
+                                                if (labelCc.InvokeRequired)
                                                 {
-                                                    this.label6.Invoke((MethodInvoker)delegate()
+                                                    this.labelCc.Invoke((MethodInvoker)delegate()
                                                     {
                                                         alert.ProgressValue = i;
                                                         if (message.Subject != null)

@@ -69,7 +69,7 @@ namespace AlviVik
                         textBoxszSubject.Text = tempobj.szSubject;
                         textBoxszDate.Text = tempobj.szDate;
                         textBoxszTo.Text = To;
-                        label6.Text = cc;
+                        labelCc.Text = cc;
                         listView1.Items.Clear();
                         if (message.Attachments.Count > 0)
                         {

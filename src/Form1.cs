@@ -75,23 +75,23 @@ namespace AlviVik
         {
             Att1.ImageKey = "Attachment";
             olvColumnMessageType.ImageKey = "Read";
-            Att2.ImageGetter = new ImageGetterDelegate(Att1ImageGetter);
+            Att2.ImageGetter = new ImageGetterDelegate(AttachmentImageGetter);
             olvColumnMessageType.ImageGetter = new ImageGetterDelegate(MessageTypeImageGetter);
         }
 
         ImageList _smallImageList = new ImageList();
         ImageList _largeImageList = new ImageList();
 
-        private object Att1ImageGetter(object rowObject)
+        private object AttachmentImageGetter(object rowObject)
         {
             try
             {
                 if (rowObject != null)
                 {
 
-                    ExMailHeaderClass tio = (ExMailHeaderClass)rowObject;
+                    ExMailHeaderClass header = (ExMailHeaderClass)rowObject;
 
-                    if (tio.szATTSTAT != "False")
+                    if (header.szATTSTAT != "False")
                     {
                         return "Attachment";
                     }
@@ -118,29 +118,29 @@ namespace AlviVik
             {
                 if (rowObject != null)
                 {
-                    ExMailHeaderClass tio = (ExMailHeaderClass)rowObject;
+                    ExMailHeaderClass header = (ExMailHeaderClass)rowObject;
 
-                    if (tio.szTYPE.Contains("IPF.Appointment") || tio.szTYPE.Contains("IPM.Appointment"))
+                    if (header.szTYPE.Contains("IPF.Appointment") || header.szTYPE.Contains("IPM.Appointment"))
                     {
                         return "cal";
                     }
 
-                    else if (tio.szTYPE.Contains("IPF.Contact") || tio.szTYPE.Contains("IPM.Contact") || tio.szTYPE.Contains("IPF.DistList") || tio.szTYPE.Contains("IPM.DistList"))
+                    else if (header.szTYPE.Contains("IPF.Contact") || header.szTYPE.Contains("IPM.Contact") || header.szTYPE.Contains("IPF.DistList") || header.szTYPE.Contains("IPM.DistList"))
                     {
                         return "con";
                     }
 
-                    else if (tio.szTYPE.Contains("IPF.Task") || tio.szTYPE.Contains("IPM.Task"))
+                    else if (header.szTYPE.Contains("IPF.Task") || header.szTYPE.Contains("IPM.Task"))
                     {
                         return "task";
                     }
 
-                    else if (tio.szTYPE.Contains("IPF.StickyNote") || tio.szTYPE.Contains("IPM.StickyNote"))
+                    else if (header.szTYPE.Contains("IPF.StickyNote") || header.szTYPE.Contains("IPM.StickyNote"))
                     {
                         return "not";
                     }
 
-                    else if (tio.szTYPE.Contains("IPF.Note") || tio.szTYPE.Contains("IPM.Note"))
+                    else if (header.szTYPE.Contains("IPF.Note") || header.szTYPE.Contains("IPM.Note"))
                     {
                         return "Read";
                     }

@@ -142,7 +142,7 @@ namespace AlviVik.Tests
                 Assert.Equal("Ann Lee", Ui.Find<TextBox>(form, "textBoxszFrom").Text);
                 Assert.Equal("Budget", Ui.Find<TextBox>(form, "textBoxszSubject").Text);
                 Assert.Equal("Bob Stone<bob@example.com>,", Ui.Find<TextBox>(form, "textBoxszTo").Text);
-                Assert.Equal("Cy Park<cy@example.com>,", Ui.Find<Label>(form, "label6").Text);
+                Assert.Equal("Cy Park<cy@example.com>,", Ui.Find<Label>(form, "labelCc").Text);
                 Assert.Equal("budget.txt", Ui.Find<ListView>(form, "listView1").Items.Cast<ListViewItem>().Single().Text);
                 Assert.Contains("Figures attached.", File.ReadAllText(Path.Combine(Path.GetTempPath(), "temp.html")));
             }
