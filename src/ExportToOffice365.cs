@@ -23,16 +23,16 @@ namespace AlviVik
     public class ExportToOffice365 : Form 
     {
         private IContainer components;
-        private Label label8;
+        private Label labelExchangeVersion;
         private ComboBox cmbExchangeVersion;
         private TextBox txtDomainName;
-        private Label label4;
+        private Label labelDomainName;
         private TextBox txtoffice365password;
         private TextBox office365username;
-        private Label label2;
-        private Label label1;
-        private Button button2;
-        private Button button1;
+        private Label labelPassword;
+        private Label labelUserName;
+        private Button buttonCancel;
+        private Button buttonConnect;
         private Label lbl365Connect;
 
         
@@ -58,7 +58,7 @@ namespace AlviVik
         List<string> LST_365_EXCH_MAILBOX = new List<string>();
         
         string OFFICE365_USER_NAME = "";
-        string OFFICE365_DOMAIN_PSD = "";
+        string OFFICE365_PASSWORD = "";
         string OFFICE365_EXCH_VER = "";
         string OFFICE365_EXCH_DOMAIN = "";
         string OFFICE365_LISTING_METHOD = "";
@@ -97,27 +97,27 @@ namespace AlviVik
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ExportToOffice365));
-            this.label8 = new System.Windows.Forms.Label();
+            this.labelExchangeVersion = new System.Windows.Forms.Label();
             this.cmbExchangeVersion = new System.Windows.Forms.ComboBox();
             this.txtDomainName = new System.Windows.Forms.TextBox();
-            this.label4 = new System.Windows.Forms.Label();
+            this.labelDomainName = new System.Windows.Forms.Label();
             this.txtoffice365password = new System.Windows.Forms.TextBox();
             this.office365username = new System.Windows.Forms.TextBox();
-            this.label2 = new System.Windows.Forms.Label();
-            this.label1 = new System.Windows.Forms.Label();
-            this.button2 = new System.Windows.Forms.Button();
-            this.button1 = new System.Windows.Forms.Button();
+            this.labelPassword = new System.Windows.Forms.Label();
+            this.labelUserName = new System.Windows.Forms.Label();
+            this.buttonCancel = new System.Windows.Forms.Button();
+            this.buttonConnect = new System.Windows.Forms.Button();
             this.lbl365Connect = new System.Windows.Forms.Label();
             this.SuspendLayout();
             // 
-            // label8
+            // labelExchangeVersion
             // 
-            this.label8.AutoSize = true;
-            this.label8.Location = new System.Drawing.Point(7, 62);
-            this.label8.Name = "label8";
-            this.label8.Size = new System.Drawing.Size(93, 13);
-            this.label8.TabIndex = 12;
-            this.label8.Text = "Exchange Version";
+            this.labelExchangeVersion.AutoSize = true;
+            this.labelExchangeVersion.Location = new System.Drawing.Point(7, 62);
+            this.labelExchangeVersion.Name = "labelExchangeVersion";
+            this.labelExchangeVersion.Size = new System.Drawing.Size(93, 13);
+            this.labelExchangeVersion.TabIndex = 12;
+            this.labelExchangeVersion.Text = "Exchange Version";
             // 
             // cmbExchangeVersion
             // 
@@ -142,14 +142,14 @@ namespace AlviVik
             this.txtDomainName.Size = new System.Drawing.Size(254, 20);
             this.txtDomainName.TabIndex = 10;
             // 
-            // label4
+            // labelDomainName
             // 
-            this.label4.AutoSize = true;
-            this.label4.Location = new System.Drawing.Point(7, 36);
-            this.label4.Name = "label4";
-            this.label4.Size = new System.Drawing.Size(98, 13);
-            this.label4.TabIndex = 9;
-            this.label4.Text = "Domain Name/IP : ";
+            this.labelDomainName.AutoSize = true;
+            this.labelDomainName.Location = new System.Drawing.Point(7, 36);
+            this.labelDomainName.Name = "labelDomainName";
+            this.labelDomainName.Size = new System.Drawing.Size(98, 13);
+            this.labelDomainName.TabIndex = 9;
+            this.labelDomainName.Text = "Domain Name/IP : ";
             // 
             // txtoffice365password
             // 
@@ -166,51 +166,51 @@ namespace AlviVik
             this.office365username.Size = new System.Drawing.Size(254, 20);
             this.office365username.TabIndex = 4;
             // 
-            // label2
+            // labelPassword
             // 
-            this.label2.AutoSize = true;
-            this.label2.Location = new System.Drawing.Point(7, 111);
-            this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(62, 13);
-            this.label2.TabIndex = 3;
-            this.label2.Text = "Password : ";
+            this.labelPassword.AutoSize = true;
+            this.labelPassword.Location = new System.Drawing.Point(7, 111);
+            this.labelPassword.Name = "labelPassword";
+            this.labelPassword.Size = new System.Drawing.Size(62, 13);
+            this.labelPassword.TabIndex = 3;
+            this.labelPassword.Text = "Password : ";
             // 
-            // label1
+            // labelUserName
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(7, 85);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(116, 13);
-            this.label1.TabIndex = 2;
-            this.label1.Text = "User Name / Email ID :";
+            this.labelUserName.AutoSize = true;
+            this.labelUserName.Location = new System.Drawing.Point(7, 85);
+            this.labelUserName.Name = "labelUserName";
+            this.labelUserName.Size = new System.Drawing.Size(116, 13);
+            this.labelUserName.TabIndex = 2;
+            this.labelUserName.Text = "User Name / Email ID :";
             // 
-            // button2
+            // buttonCancel
             // 
-            this.button2.Image = ((System.Drawing.Image)(resources.GetObject("button2.Image")));
-            this.button2.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
-            this.button2.Location = new System.Drawing.Point(234, 157);
-            this.button2.Name = "button2";
-            this.button2.Size = new System.Drawing.Size(97, 38);
-            this.button2.TabIndex = 1;
-            this.button2.Text = "Cancel";
-            this.button2.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
-            this.button2.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageBeforeText;
-            this.button2.UseVisualStyleBackColor = true;
-            this.button2.Click += new System.EventHandler(this.button2_Click);
+            this.buttonCancel.Image = ((System.Drawing.Image)(resources.GetObject("buttonCancel.Image")));
+            this.buttonCancel.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.buttonCancel.Location = new System.Drawing.Point(234, 157);
+            this.buttonCancel.Name = "buttonCancel";
+            this.buttonCancel.Size = new System.Drawing.Size(97, 38);
+            this.buttonCancel.TabIndex = 1;
+            this.buttonCancel.Text = "Cancel";
+            this.buttonCancel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.buttonCancel.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageBeforeText;
+            this.buttonCancel.UseVisualStyleBackColor = true;
+            this.buttonCancel.Click += new System.EventHandler(this.buttonCancel_Click);
             // 
-            // button1
+            // buttonConnect
             // 
-            this.button1.Image = ((System.Drawing.Image)(resources.GetObject("button1.Image")));
-            this.button1.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
-            this.button1.Location = new System.Drawing.Point(105, 157);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(123, 38);
-            this.button1.TabIndex = 0;
-            this.button1.Text = "Connect";
-            this.button1.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
-            this.button1.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageBeforeText;
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.buttonConnect.Image = ((System.Drawing.Image)(resources.GetObject("buttonConnect.Image")));
+            this.buttonConnect.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.buttonConnect.Location = new System.Drawing.Point(105, 157);
+            this.buttonConnect.Name = "buttonConnect";
+            this.buttonConnect.Size = new System.Drawing.Size(123, 38);
+            this.buttonConnect.TabIndex = 0;
+            this.buttonConnect.Text = "Connect";
+            this.buttonConnect.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.buttonConnect.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageBeforeText;
+            this.buttonConnect.UseVisualStyleBackColor = true;
+            this.buttonConnect.Click += new System.EventHandler(this.buttonConnect_Click);
             // 
             // lbl365Connect
             // 
@@ -228,17 +228,17 @@ namespace AlviVik
             this.BackColor = System.Drawing.Color.Gainsboro;
             this.ClientSize = new System.Drawing.Size(394, 208);
             this.ControlBox = false;
-            this.Controls.Add(this.label8);
+            this.Controls.Add(this.labelExchangeVersion);
             this.Controls.Add(this.lbl365Connect);
             this.Controls.Add(this.cmbExchangeVersion);
             this.Controls.Add(this.txtDomainName);
-            this.Controls.Add(this.label4);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.labelDomainName);
+            this.Controls.Add(this.labelUserName);
             this.Controls.Add(this.office365username);
-            this.Controls.Add(this.label2);
+            this.Controls.Add(this.labelPassword);
             this.Controls.Add(this.txtoffice365password);
-            this.Controls.Add(this.button1);
-            this.Controls.Add(this.button2);
+            this.Controls.Add(this.buttonConnect);
+            this.Controls.Add(this.buttonCancel);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "ExportToOffice365";
@@ -265,7 +265,7 @@ namespace AlviVik
             Security();
             
             OFFICE365_USER_NAME =  uname;
-            OFFICE365_DOMAIN_PSD = psd ;
+            OFFICE365_PASSWORD = psd ;
             OFFICE365_EXCH_VER = sExchVer;
             OFFICE365_EXCH_DOMAIN = sDomainName;
             OFFICE365_THREAD = false;
@@ -276,8 +276,8 @@ namespace AlviVik
             // don't freeze the dialog. Results come back only through the shared fields set above.
             Thread thr365 = new Thread(ConnectOffice365);
             // Connect and Cancel wait for this attempt, since the loop below lets clicks through.
-            button1.Enabled = false;
-            button2.Enabled = false;
+            buttonConnect.Enabled = false;
+            buttonCancel.Enabled = false;
             thr365.Start();
 
             // Keeps the UI thread pumping messages while the worker runs. The loop ends only once
@@ -287,8 +287,8 @@ namespace AlviVik
                 Application.DoEvents();
                 Thread.Sleep(100);
             }
-            button1.Enabled = true;
-            button2.Enabled = true;
+            buttonConnect.Enabled = true;
+            buttonCancel.Enabled = true;
         }
 
         private static bool ValidateIPv4(string ipString)
@@ -351,12 +351,11 @@ namespace AlviVik
                 OFFICE365_GPMAILBOX = null;
                 string sValidatedDomainName = VerifyDomainName(OFFICE365_EXCH_DOMAIN);
 
-                ConnectExchangeServer(OFFICE365_USER_NAME, OFFICE365_DOMAIN_PSD, OFFICE365_USER_NAME, ref OFFICE365_SERVICE, ref OFFICE365_GPMAILBOX, ref sOffice365ErrorDesc, sValidatedDomainName);
+                ConnectExchangeServer(OFFICE365_USER_NAME, OFFICE365_PASSWORD, OFFICE365_USER_NAME, ref OFFICE365_SERVICE, ref OFFICE365_GPMAILBOX, ref sOffice365ErrorDesc, sValidatedDomainName);
 
                 if (string.IsNullOrEmpty(sOffice365ErrorDesc))
                 {
                     string sMailboxError = string.Empty;
-                    List<string> MailboxesEWS = new List<string>(); List<string> MailboxesPowerShell = new List<string>();
                                                                                                    
                     // Both branches run the same two listings. The flag only tells
                     // ListMailboxesNew whether to use the hosted PowerShell endpoint with Basic
@@ -364,12 +363,12 @@ namespace AlviVik
                     if (OFFICE365_LIVEEXCHANGE == "365")
                     {
                         ListMailboxes(ref OFFICE365_SERVICE, ref sMailboxError);
-                        ListMailboxesNew(ref sOffice365ErrorDesc, true, sValidatedDomainName, OFFICE365_DOMAIN_PSD, OFFICE365_USER_NAME);
+                        ListMailboxesNew(ref sOffice365ErrorDesc, true, sValidatedDomainName, OFFICE365_PASSWORD, OFFICE365_USER_NAME);
                     }
                     else
                     {
                         ListMailboxes(ref OFFICE365_SERVICE, ref sMailboxError);                        
-                        ListMailboxesNew(ref sOffice365ErrorDesc, false, sValidatedDomainName, OFFICE365_DOMAIN_PSD, OFFICE365_USER_NAME);
+                        ListMailboxesNew(ref sOffice365ErrorDesc, false, sValidatedDomainName, OFFICE365_PASSWORD, OFFICE365_USER_NAME);
                     }
                     
                     // The EWS listing result decides success: when ListMailboxes reports no error,
@@ -425,7 +424,7 @@ namespace AlviVik
         }
 
 // Powershell method
-        List<string> ListMailboxesNew(ref string sError, bool bOffice365, string sDomainName, string oFFICE365_DOMAIN_PSD, string OFFICE365_USER_NAME)
+        List<string> ListMailboxesNew(ref string sError, bool bOffice365, string sDomainName, string password, string userName)
         {
             List<string> LST_Mailbox = new List<string>();
             sError = "";
@@ -437,12 +436,12 @@ namespace AlviVik
                 SecureString passwordSecured = new SecureString();
                 // PSCredential takes a SecureString, so the plain password is copied into one
                 // character by character.
-                foreach (char value in oFFICE365_DOMAIN_PSD)
+                foreach (char value in password)
                 {
                     passwordSecured.AppendChar(value);
                 }
 
-                PSCredential credentials = new PSCredential(OFFICE365_USER_NAME, passwordSecured);
+                PSCredential credentials = new PSCredential(userName, passwordSecured);
                 
                 WSManConnectionInfo connectionInfo;
                 if (bOffice365)
@@ -551,7 +550,7 @@ namespace AlviVik
                     try
                     {
                         // Used only as a credential and endpoint check; the folders found are
-                        // discarded. Any failure becomes the error text, which button1_Click
+                        // discarded. Any failure becomes the error text, which buttonConnect_Click
                         // treats as "not connected".
                         service_local.FindFolders(WellKnownFolderName.MsgFolderRoot, new FolderView(Int32.MaxValue));
                     }
@@ -627,7 +626,7 @@ namespace AlviVik
         #endregion
         #region Button Event
 
-        private void button1_Click(object sender, EventArgs e)
+        private void buttonConnect_Click(object sender, EventArgs e)
         {
             if (OFFICE365_LIVEEXCHANGE == "365")
             {
@@ -761,9 +760,9 @@ namespace AlviVik
             if (OFFICE365_LIVEEXCHANGE == "LIVE")
             {
                 txtDomainName.Visible = true;
-                label4.Visible = true;
+                labelDomainName.Visible = true;
 
-                label8.Visible = true;
+                labelExchangeVersion.Visible = true;
                 cmbExchangeVersion.Visible = true;
                 this.Text = "Connect to Live Exchange Server Account.";
             }
@@ -771,15 +770,15 @@ namespace AlviVik
             {
                
                 txtDomainName.Visible = false;
-                label4.Visible = false;
+                labelDomainName.Visible = false;
                 
-                label8.Visible = false;
+                labelExchangeVersion.Visible = false;
                 cmbExchangeVersion.Visible = false;
                 this.Text = "Connect to Office365 Account.";
             }
         }
 
-        private void button2_Click(object sender, EventArgs e)
+        private void buttonCancel_Click(object sender, EventArgs e)
         {
             // Tells the caller to ignore Return_OFFICE365_SERVICE.
             CancelProcess = true;

@@ -40,7 +40,7 @@ namespace AlviVik.Tests
                     Ui.Answer<ExportToOffice365>(dialog =>
                     {
                         run.Fill(dialog);
-                        Ui.Find<Button>(dialog, "button1").PerformClick();
+                        Ui.Find<Button>(dialog, "buttonConnect").PerformClick();
                     });
                     Ui.Tool(form, run.Tool).PerformClick();
                     Ui.WaitForWorker();
@@ -120,15 +120,15 @@ namespace AlviVik.Tests
                 {
                     Office365.Fill(dialog);
                     Ui.AnswerMessage(said);
-                    Ui.Find<Button>(dialog, "button1").PerformClick();
+                    Ui.Find<Button>(dialog, "buttonConnect").PerformClick();
                     File.Delete(blocker);
                     using (Ui.AnswerMessage(said))
                     {
-                        Ui.Find<Button>(dialog, "button1").PerformClick();
+                        Ui.Find<Button>(dialog, "buttonConnect").PerformClick();
                     }
                     if (said.Count > 1)
                     {
-                        Ui.Find<Button>(dialog, "button2").PerformClick();
+                        Ui.Find<Button>(dialog, "buttonCancel").PerformClick();
                     }
                 });
                 Ui.Tool(form, "toolStripOffice365").PerformClick();
@@ -194,7 +194,7 @@ namespace AlviVik.Tests
                 {
                     Ui.Answer<AlertForm>(alert => Ui.Find<Button>(alert, "buttonCancel").PerformClick());
                     Office365.Fill(dialog);
-                    Ui.Find<Button>(dialog, "button1").PerformClick();
+                    Ui.Find<Button>(dialog, "buttonConnect").PerformClick();
                 });
                 Ui.Tool(form, "toolStripOffice365").PerformClick();
                 Ui.WaitFor(() => tree.Enabled);
@@ -219,12 +219,12 @@ namespace AlviVik.Tests
                     Ui.Find<TextBox>(dialog, "txtoffice365password").Text = "secret";
                     masked = Ui.Find<TextBox>(dialog, "txtoffice365password").PasswordChar != '\0';
                     Ui.AnswerMessage(said);
-                    Ui.Find<Button>(dialog, "button1").PerformClick();
+                    Ui.Find<Button>(dialog, "buttonConnect").PerformClick();
                     Ui.Find<TextBox>(dialog, "office365username").Text = "ann.contoso.com";
                     Ui.AnswerMessage(said);
-                    Ui.Find<Button>(dialog, "button1").PerformClick();
+                    Ui.Find<Button>(dialog, "buttonConnect").PerformClick();
                     stayedOpen = dialog.Visible;
-                    Ui.Find<Button>(dialog, "button2").PerformClick();
+                    Ui.Find<Button>(dialog, "buttonCancel").PerformClick();
                 });
                 Ui.Tool(form, "toolStripOffice365").PerformClick();
 
