@@ -103,21 +103,21 @@ namespace AlviVik {
                                     // AddFolderOSTPST runs before initFolder, which is given the
                                     // same full path; the message loop below adds every message to
                                     // this.currentFolder.
-                                    this.AddFolderOSTPST(folderInfo.RetrieveFullPath().ToString(), folderInfo.ContainerClass);
-                                    this.initFolder(folderInfo.RetrieveFullPath().ToString());
+                                    this.AddFolderOSTPST(folderInfo.RetrieveFullPath(), folderInfo.ContainerClass);
+                                    this.initFolder(folderInfo.RetrieveFullPath());
                                     try
                                     {
                                         if (this.treeView1.InvokeRequired)
                                         {
                                             this.treeView1.Invoke(new MethodInvoker(delegate() {
                                                 this.alert.prStatus = "Loading Message";
-                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                             }));
                                         }
                                         else
                                         {
                                             this.alert.prStatus = "Loading Message";
-                                            this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                            this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                         }
                                         // GetContents lists only the messages directly in this
                                         // folder; subfolders are reached only through their own
@@ -131,13 +131,13 @@ namespace AlviVik {
                                                 // a maximum of 11, and the last ProgressValue set is
                                                 // 10.
                                                 this.alert.ProgressMaximumValue = messageInfoCollection.Count + 1;
-                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                             }));
                                         }
                                         else
                                         {
                                             this.alert.ProgressMaximumValue = messageInfoCollection.Count + 1;
-                                            this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                            this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                         }
                                         // An empty folder leaves the progress maximum at 1 and
                                         // saves nothing, but its folder (or directory, in the file
@@ -183,7 +183,7 @@ namespace AlviVik {
                                                             this.alert.ProgressValue = i;
                                                             if (message.Subject != null)
                                                             {
-                                                                this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject.ToString() + " )";
+                                                                this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject + " )";
                                                             }
                                                         }));
                                                     }
@@ -192,7 +192,7 @@ namespace AlviVik {
                                                         this.alert.ProgressValue = i;
                                                         if (message.Subject != null)
                                                         {
-                                                            this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject.ToString() + " )";
+                                                            this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject + " )";
                                                         }
                                                     }
                                                 }
@@ -226,7 +226,7 @@ namespace AlviVik {
                                     // Each checked folder gets a directory named from its full
                                     // path after GetValidFileName. Two folders whose names map to
                                     // the same text share one directory.
-                                    string path = destinationPath + @"\" + this.GetValidFileName(folderInfo.RetrieveFullPath().ToString());
+                                    string path = destinationPath + @"\" + this.GetValidFileName(folderInfo.RetrieveFullPath());
                                     // CreateDirectory does nothing if the directory already
                                     // exists, so exporting into an earlier output folder reuses
                                     // it.
@@ -236,25 +236,25 @@ namespace AlviVik {
                                         if (this.treeView1.InvokeRequired)
                                         {
                                             this.treeView1.Invoke(new MethodInvoker(delegate() {
-                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                             }));
                                         }
                                         else
                                         {
-                                            this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                            this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                         }
                                         MessageInfoCollection messageInfoCollection = folderInfo.GetContents();
                                         if (this.treeView1.InvokeRequired)
                                         {
                                             this.treeView1.Invoke(new MethodInvoker(delegate() {
                                                 this.alert.ProgressMaximumValue = messageInfoCollection.Count + 1;
-                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                             }));
                                         }
                                         else
                                         {
                                             this.alert.ProgressMaximumValue = messageInfoCollection.Count + 1;
-                                            this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                            this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                         }
                                         if (messageInfoCollection.Count > 0)
                                         {
@@ -326,7 +326,7 @@ namespace AlviVik {
                                                             this.alert.ProgressValue = i;
                                                             if (message.Subject != null)
                                                             {
-                                                                this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject.ToString() + " )";
+                                                                this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject + " )";
                                                             }
                                                         }));
                                                     }
@@ -335,7 +335,7 @@ namespace AlviVik {
                                                         this.alert.ProgressValue = i;
                                                         if (message.Subject != null)
                                                         {
-                                                            this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject.ToString() + " )";
+                                                            this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject + " )";
                                                         }
                                                     }
                                                 }
@@ -364,32 +364,32 @@ namespace AlviVik {
                                 try
                                 {
                                     FolderInfo folderInfo = this.personalStorage1.GetFolderById(folder.folderInfo.EntryId);
-                                    string folderPath = destinationPath + @"\" + this.GetValidFileName(folderInfo.RetrieveFullPath().ToString());
+                                    string folderPath = destinationPath + @"\" + this.GetValidFileName(folderInfo.RetrieveFullPath());
                                     Directory.CreateDirectory(folderPath);
                                     try
                                     {
                                         if (this.treeView1.InvokeRequired)
                                         {
                                             this.treeView1.Invoke(new MethodInvoker(delegate() {
-                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                             }));
                                         }
                                         else
                                         {
-                                            this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                            this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                         }
                                         MessageInfoCollection messageInfoCollection = folderInfo.GetContents();
                                         if (this.treeView1.InvokeRequired)
                                         {
                                             this.treeView1.Invoke(new MethodInvoker(delegate() {
                                                 this.alert.ProgressMaximumValue = messageInfoCollection.Count + 1;
-                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                             }));
                                         }
                                         else
                                         {
                                             this.alert.ProgressMaximumValue = messageInfoCollection.Count + 1;
-                                            this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                            this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                         }
                                         if (messageInfoCollection.Count > 0)
                                         {
@@ -423,7 +423,7 @@ namespace AlviVik {
                                                             this.alert.ProgressValue = i;
                                                             if (message.Subject != null)
                                                             {
-                                                                this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject.ToString() + " )";
+                                                                this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject + " )";
                                                             }
                                                         }));
                                                     }
@@ -432,7 +432,7 @@ namespace AlviVik {
                                                         this.alert.ProgressValue = i;
                                                         if (message.Subject != null)
                                                         {
-                                                            this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject.ToString() + " )";
+                                                            this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject + " )";
                                                         }
                                                     }
                                                 }
@@ -467,7 +467,7 @@ namespace AlviVik {
                                     FolderInfo folderInfo = this.personalStorage1.GetFolderById(folder.folderInfo.EntryId);
                                     // Forward slashes in the folder path are turned into spaces in
                                     // addition to what GetValidFileName does.
-                                    string folderPath = destinationPath + @"\" + this.GetValidFileName(folderInfo.RetrieveFullPath().ToString()).Replace("/", " ");
+                                    string folderPath = destinationPath + @"\" + this.GetValidFileName(folderInfo.RetrieveFullPath()).Replace("/", " ");
                                     // The directory is created even for contact, task, note,
                                     // calendar and journal folders, so those folders leave an
                                     // empty directory in mbox mode.
@@ -491,25 +491,25 @@ namespace AlviVik {
                                             if (this.treeView1.InvokeRequired)
                                             {
                                                 this.treeView1.Invoke(new MethodInvoker(delegate() {
-                                                    this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                                    this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                                 }));
                                             }
                                             else
                                             {
-                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                             }
                                             MessageInfoCollection messageInfoCollection = folderInfo.GetContents();
                                             if (this.treeView1.InvokeRequired)
                                             {
                                                 this.treeView1.Invoke(new MethodInvoker(delegate() {
                                                     this.alert.ProgressMaximumValue = messageInfoCollection.Count + 1;
-                                                    this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                                    this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                                 }));
                                             }
                                             else
                                             {
                                                 this.alert.ProgressMaximumValue = messageInfoCollection.Count + 1;
-                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                             }
                                             if (messageInfoCollection.Count > 0)
                                             {
@@ -573,7 +573,7 @@ namespace AlviVik {
                                                                 this.alert.ProgressValue = i;
                                                                 if (message.Subject != null)
                                                                 {
-                                                                    this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject.ToString() + " )";
+                                                                    this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject + " )";
                                                                 }
                                                             }));
                                                         }
@@ -582,7 +582,7 @@ namespace AlviVik {
                                                             this.alert.ProgressValue = i;
                                                             if (message.Subject != null)
                                                             {
-                                                                this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject.ToString() + " )";
+                                                                this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject + " )";
                                                             }
                                                         }
                                                     }
@@ -616,32 +616,32 @@ namespace AlviVik {
                                 try
                                 {
                                     FolderInfo folderInfo = this.personalStorage1.GetFolderById(folder.folderInfo.EntryId);
-                                    string folderPath = destinationPath + @"\" + this.GetValidFileName(folderInfo.RetrieveFullPath().ToString());
+                                    string folderPath = destinationPath + @"\" + this.GetValidFileName(folderInfo.RetrieveFullPath());
                                     Directory.CreateDirectory(folderPath);
                                     try
                                     {
                                         if (this.treeView1.InvokeRequired)
                                         {
                                             this.treeView1.Invoke(new MethodInvoker(delegate() {
-                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                             }));
                                         }
                                         else
                                         {
-                                            this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                            this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                         }
                                         MessageInfoCollection messageInfoCollection = folderInfo.GetContents();
                                         if (this.treeView1.InvokeRequired)
                                         {
                                             this.treeView1.Invoke(new MethodInvoker(delegate() {
                                                 this.alert.ProgressMaximumValue = messageInfoCollection.Count + 1;
-                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                             }));
                                         }
                                         else
                                         {
                                             this.alert.ProgressMaximumValue = messageInfoCollection.Count + 1;
-                                            this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                            this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                         }
                                         if (messageInfoCollection.Count > 0)
                                         {
@@ -671,7 +671,7 @@ namespace AlviVik {
                                                             this.alert.ProgressValue = i;
                                                             if (message.Subject != null)
                                                             {
-                                                                this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject.ToString() + " )";
+                                                                this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject + " )";
                                                             }
                                                         }));
                                                     }
@@ -680,7 +680,7 @@ namespace AlviVik {
                                                         this.alert.ProgressValue = i;
                                                         if (message.Subject != null)
                                                         {
-                                                            this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject.ToString() + " )";
+                                                            this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject + " )";
                                                         }
                                                     }
                                                 }
@@ -709,32 +709,32 @@ namespace AlviVik {
                                 try
                                 {
                                     FolderInfo folderInfo = this.personalStorage1.GetFolderById(folder.folderInfo.EntryId);
-                                    string folderPath = destinationPath + @"\" + this.GetValidFileName(folderInfo.RetrieveFullPath().ToString());
+                                    string folderPath = destinationPath + @"\" + this.GetValidFileName(folderInfo.RetrieveFullPath());
                                     Directory.CreateDirectory(folderPath);
                                     try
                                     {
                                         if (this.treeView1.InvokeRequired)
                                         {
                                             this.treeView1.Invoke(new MethodInvoker(delegate() {
-                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                             }));
                                         }
                                         else
                                         {
-                                            this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                            this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                         }
                                         MessageInfoCollection messageInfoCollection = folderInfo.GetContents();
                                         if (this.treeView1.InvokeRequired)
                                         {
                                             this.treeView1.Invoke(new MethodInvoker(delegate() {
                                                 this.alert.ProgressMaximumValue = messageInfoCollection.Count + 1;
-                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                                this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                             }));
                                         }
                                         else
                                         {
                                             this.alert.ProgressMaximumValue = messageInfoCollection.Count + 1;
-                                            this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                            this.alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                         }
                                         if (messageInfoCollection.Count > 0)
                                         {
@@ -766,7 +766,7 @@ namespace AlviVik {
                                                             this.alert.ProgressValue = i;
                                                             if (message.Subject != null)
                                                             {
-                                                                this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject.ToString() + " )";
+                                                                this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject + " )";
                                                             }
                                                         }));
                                                     }
@@ -775,7 +775,7 @@ namespace AlviVik {
                                                         this.alert.ProgressValue = i;
                                                         if (message.Subject != null)
                                                         {
-                                                            this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject.ToString() + " )";
+                                                            this.alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject + " )";
                                                         }
                                                     }
                                                 }

@@ -196,7 +196,7 @@ namespace AlviVik
                             if (ClsFolder.TreeNode.Checked)
                             {
                                 FolderInfo folderInfo = personalStorage.GetFolderById(ClsFolder.folderInfo.EntryId);
-                                string folderPath = folderInfo.RetrieveFullPath().ToString();
+                                string folderPath = folderInfo.RetrieveFullPath();
                                 // The store root name is stripped so that paths begin at the real
                                 // top-level folders. The second Replace handles the case where the
                                 // prefix appears twice.
@@ -214,7 +214,7 @@ namespace AlviVik
                                             // the bar never fills completely while messages are
                                             // still being sent.
                                             alert.ProgressMaximumValue = messageInfoCollection.Count + 1;
-                                            alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                            alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                         });
 
 
@@ -223,7 +223,7 @@ namespace AlviVik
                                     {
                                         alert.ProgressStyle = ProgressBarStyle.Blocks;
                                         alert.ProgressMaximumValue = messageInfoCollection.Count + 1;
-                                        alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath().ToString() + " )";
+                                        alert.prStatus = "Extracting Folder: ( " + folderInfo.RetrieveFullPath() + " )";
                                     }
 
                                     if (messageInfoCollection.Count > 0)
@@ -260,7 +260,7 @@ namespace AlviVik
                                                     {
                                                         alert.ProgressValue = i;
                                                         if (message.Subject != null)
-                                                            alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject.ToString() + " )";
+                                                            alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject + " )";
                                                     });
 
 
@@ -269,7 +269,7 @@ namespace AlviVik
                                                 {
                                                     alert.ProgressValue = i;
                                                     if (message.Subject != null)
-                                                        alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject.ToString() + " )";
+                                                        alert.prStatus = "Saving Message " + i + "/" + counter + ": ( " + message.Subject + " )";
                                                 }
 
                                             }
